@@ -863,10 +863,46 @@ namespace PlayMusicByTimer
         }
 
         private void 置顶TToolStripMenuItem_Click(object sender, EventArgs e)
-        { }
+        {
+            MoveTaskMusicToEnd(true);
+        }
 
         private void 置底ZToolStripMenuItem_Click(object sender, EventArgs e)
-        { }
+        {
+            MoveTaskMusicToEnd(false);
+        }
+
+        /// <summary>
+        /// 把选中的音乐移到列表的最前面（bTop）或最后面，并重新编号
+        /// </summary>
+        private void MoveTaskMusicToEnd(bool bTop)
+        {
+            if (listViewTaskMusic.SelectedItems.Count <= 0) { return; }
+
+            ListViewItem[] selectedItems = new ListViewItem[listViewTaskMusic.SelectedItems.Count];
+            listViewTaskMusic.SelectedItems.CopyTo(selectedItems, 0);
+
+            listViewTaskMusic.BeginUpdate();
+            int iInsert = 0;
+            foreach (ListViewItem item in selectedItems)
+            {
+                listViewTaskMusic.Items.Remove(item);
+                if (bTop)
+                {
+                    listViewTaskMusic.Items.Insert(iInsert++, item);
+                }
+                else
+                {
+                    listViewTaskMusic.Items.Add(item);
+                }
+            }
+            for (int i = 0; i < listViewTaskMusic.Items.Count; i++)
+            {
+                listViewTaskMusic.Items[i].SubItems[0].Text = (i + 1).ToString();
+            }
+            listViewTaskMusic.EndUpdate();
+            listViewTaskMusic.Focus();
+        }
 
         private void dataGridViewTasks_CellClick(object sender, DataGridViewCellEventArgs e)
         {

@@ -137,10 +137,11 @@ namespace PlayMusicByTimer
 
         private void axWindowsMediaPlayerSuiJi_PlayStateChange(object sender, AxWMPLib._WMPOCXEvents_PlayStateChangeEvent e)
         {
-            // When a track ends, the click handler is re-entered with null event args. It re-runs
-            // the mode checks, stops all players and picks a new random track, which makes random
-            // mode continuous.
-            if (e.newState == (int)WMPLib.WMPPlayState.wmppsMediaEnded) // 播放完毕
+            // When a track ends while random mode is on, the click handler is re-entered with null
+            // event args. It re-runs the mode checks, stops all players and picks a new random
+            // track, which makes random mode continuous. A list played through PlayMusic ends
+            // random mode, so its tracks follow one another.
+            if (e.newState == (int)WMPLib.WMPPlayState.wmppsMediaEnded && gbRandomStarted) // 播放完毕
             {
                 btnRandomPlayMusic_Click(sender, null);
             }

@@ -759,19 +759,19 @@ namespace PlayMusicByTimer
                 //获得播放模式
                 string sPlayListMode;
                 sPlayListMode = string.Empty;
-                if (this.rbPlayListShunXuYiCi.Checked == true)
+                if (this.rbPlayListShunXuYiCiShouDong.Checked == true)
                 {
                     sPlayListMode = "顺序一次";
                 }
-                else if (this.rbPlayListSuiJiYiCi.Checked == true)
+                else if (this.rbPlayListSuiJiYiCiShouDong.Checked == true)
                 {
                     sPlayListMode = "随机一次";
                 }
-                else if (this.rbPlayListShunXuXunHuan.Checked == true)
+                else if (this.rbPlayListShunXuXunHuanShouDong.Checked == true)
                 {
                     sPlayListMode = "顺序循环";
                 }
-                else if (this.rbPlayListSuiJiXunHuan.Checked == true)
+                else if (this.rbPlayListSuiJiXunHuanShouDong.Checked == true)
                 {
                     sPlayListMode = "随机循环";
                 }

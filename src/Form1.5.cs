@@ -1183,6 +1183,22 @@ namespace PlayMusicByTimer
             }
         }
 
+        /// <summary>
+        /// 本机的机器码：第一块网卡的物理地址
+        /// </summary>
+        public static string GetJiQiMa()
+        {
+            foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
+            {
+                string sAddress = ni.GetPhysicalAddress().ToString();
+                if (ni.NetworkInterfaceType != NetworkInterfaceType.Loopback && sAddress.Trim('0') != "")
+                {
+                    return sAddress;
+                }
+            }
+            return string.Empty;
+        }
+
         #region IDisposable Support
         protected override void Dispose(bool disposing)
         {

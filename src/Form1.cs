@@ -8,11 +8,423 @@ using System.Management;
 using System.Windows.Forms;
 using SriClocks;
 using System.Data.OleDb;
+using System.Runtime.InteropServices;
 
 namespace PlayMusicByTimer
 {
     public partial class Form1 : Form
     {
+        private ConfigFile cf = ConfigFile.Instanse;
+
+        private bool gbRegistered = false;          // 是否已注册
+        private bool gbRandomStarted = false;       // 随机播放模式是否已开启
+        private bool gbRepeatMusicFirstPlayed = false;
+        private bool gbNoDingShiBoFangRiQi = false; // 是否启用不定时播放日期
+        private bool gbBianJiFangAn = false;        // 播放方案是否被编辑过
+
+        private int gnUseTime = 0;                  // 未注册时的使用次数
+        private int gnRndNum = -1;                  // 随机播放的项，-1表示没有
+        private int gnlistViewSuiJiMusicCount = 0;
+        private int gnToStartRepeatSeconds = 0;
+        private int gnRepeatSeconds = 0;
+        private int gnRepeatSecondsBak = 0;
+        private int indexOfItemUnderMouseOver = -1;
+        private int indexOfItemUnderMouseToDrag = -1;
+        private int indexOfItemUnderMouseToDrop = -1;
+
+        private string gsRepeatMusicList = string.Empty;
+        private string gsMusicDialogPath = string.Empty;
+        private string sDefaultFilePath = string.Empty;
+        private string sStopPlayTimeShouDong = string.Empty;
+        private string gsWindowsMediaPlayerShouDong = "";
+
+        // 定时播放任务的每秒比较用
+        private DateTime gDS_dt;
+        private string gDS_dtyyyMMddHHmmss, gDS_dtyyyMMdd, gDS_dtHHmmss, gDS_sDayOfWeek;
+        private string gDS_sRunType, gDS_sTime, gDS_sStopTime, gDS_sMusic, gDS_sPlayListMode;
+
+        private DateTime gdtShutdown;               // 每日自动关机的时间
+        private System.Drawing.Rectangle dragBoxFromMouseDown;
+
+        private List<string> glistTaskNames = new List<string>();
+        private List<string> glistTaskNamesShouDong = new List<string>();
+        private List<string> gListTaskStopTimes = new List<string>();
+        private List<string> gListStopTimes = new List<string>();
+        private List<string> glistsNoDingShiBoFangRiQi = new List<string>();
+        private List<string> gsMusicExtension = new List<string> { ".mp3", ".wav", ".wma", ".mp4" };
+        private List<structTask> glistTasks = new List<structTask>();
+        private Dictionary<string, string> gdictFangAnNameAndID = new Dictionary<string, string>();
+
+        /// <summary>
+        /// 内存中的定时播放任务
+        /// </summary>
+        private struct structTask
+        {
+            public string sName;
+            public string sTime;
+            public string sStopTime;
+            public string sRunType;
+            public string sWeekly;
+            public string sMusic;
+            public string sPlayListMode;
+            public int nYinLiang;
+            public bool bIsPlaying;
+        }
+
+        [DllImport("kernel32.dll")]
+        private static extern uint SetThreadExecutionState(uint esFlags);
+        private const uint ES_CONTINUOUS = 0x80000000;
+        private const uint ES_SYSTEM_REQUIRED = 0x00000001;
+
+        public Form1()
+        {
+            InitializeComponent();
+        }
+
+        private void Form1_Load(object sender, EventArgs e)
+        {
+            cf.fileName = AppDomain.CurrentDomain.BaseDirectory + "\\config.lst";
+
+            // 注册检查；未注册时记录使用次数
+            gbRegistered = RegistrationCheck.IsValid(GetJiQiMa(), cf["RegistrationCode"].Trim());
+            if (!gbRegistered)
+            {
+                int.TryParse(cf["UseTime"].Trim(), out gnUseTime);
+                cf["UseTime"] = (gnUseTime + 1).ToString();
+            }
+
+            // 音乐库文件夹
+            string sMusicFolder = Application.StartupPath + @"\music";
+            if (!Directory.Exists(sMusicFolder))
+            {
+                Directory.CreateDirectory(sMusicFolder);
+            }
+
+            // 播放方案和任务
+            ReadFangAnFromMdb();
+            comboBoxPlayFangAn.Text = "默认播放方案";
+            ReadShouDongTasksFromMdb();
+            tabControl1_SelectedIndexChanged(this, EventArgs.Empty);
+
+            // 随机播放列表、重复播放列表
+            foreach (string sFile in cf["SuiJiMusic"].Trim().Split(new string[] { "@@" }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                AddFileToListViewMusicFolder(sFile);
+            }
+            gnlistViewSuiJiMusicCount = listViewSuiJiMusicList.Items.Count;
+            foreach (string sFile in cf["RepeatMusic"].Trim().Split(new string[] { "@@" }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                AddFileToListViewRepeatMusic(sFile);
+            }
+            decimal dValue;
+            if (decimal.TryParse(cf["RepeatMinutes"].Trim(), out dValue)) { nudMinute.Value = dValue; }
+            if (decimal.TryParse(cf["RepeatSeconds"].Trim(), out dValue)) { nudSecond.Value = dValue; }
+            if (decimal.TryParse(cf["YinLiangSuiJi"].Trim(), out dValue)) { nudYinLiangSuiJi.Value = dValue; }
+
+            sDefaultFilePath = cf["MusicFilePath"].Trim();
+            tbSuiJiMusicFilePath.Text = sDefaultFilePath;
+
+            // 播放列表名称
+            foreach (string sPlayList in cf["PlayList"].Trim().Split(new string[] { "@@" }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                listBoxPlayListName.Items.Add(sPlayList);
+            }
+
+            // 不按定时播放的日期
+            foreach (string sRiQi in cf["RiQi_NoDingShiBoFang"].Trim().Split(new string[] { "@@" }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                glistsNoDingShiBoFangRiQi.Add(sRiQi);
+                ListViewItem dt = new ListViewItem((listViewRiQi_NoDingShiBoFang.Items.Count + 1).ToString());
+                dt.SubItems.Add(sRiQi);
+                listViewRiQi_NoDingShiBoFang.Items.Add(dt);
+            }
+
+            // 每日自动关机
+            DateTime dtAutoShutdown;
+            if (DateTime.TryParse(cf["AutoShutdownTime"].Trim(), out dtAutoShutdown))
+            {
+                dtpAutoShutdownEveryday.Value = dtAutoShutdown;
+            }
+            if ("1" == cf["AutoShutdownEveryDay"].Trim())
+            {
+                cbAutoShutdown.Checked = true;
+                btnAutoShutDownEveryday_Click(this, EventArgs.Empty);
+            }
+
+            MenuZuiXiaoHua.Checked = ("1" == cf["GuanBiShiZuiXiaoHua"].Trim());
+
+            // 数字钟：通过菜单的事件恢复，使菜单的勾选和时钟一致
+            string sColor = cf["Color"].Trim();
+            if ("Red" == sColor) { MenuRed_Click(this, EventArgs.Empty); }
+            else if ("Green" == sColor) { MenuGreen_Click(this, EventArgs.Empty); }
+            else if ("Blue" == sColor) { MenuBlue_Click(this, EventArgs.Empty); }
+            if ("12" == cf["ClockFormat"].Trim())
+            {
+                MenuTwelve.Checked = true;
+                MenuTwelve_Click(this, EventArgs.Empty);
+            }
+            else if ("24" == cf["ClockFormat"].Trim())
+            {
+                MenuTwentyFour.Checked = true;
+                MenuTwentyFour_Click(this, EventArgs.Empty);
+            }
+            string sLiangDu = cf["LiangDu"].Trim();
+            if ("10" == sLiangDu) { menuLiangDuWu_Click(this, EventArgs.Empty); }
+            else if ("60" == sLiangDu) { menuLiangDuQian_Click(this, EventArgs.Empty); }
+            else if ("90" == sLiangDu) { menuLiangDuNong_Click(this, EventArgs.Empty); }
+            else if ("150" == sLiangDu) { menuLiangDuShen_Click(this, EventArgs.Empty); }
+            ShowMicroSec.Checked = ("1" == cf["ShowMicroSec"].Trim());
+            ShowMicroSec_Click(this, EventArgs.Empty);
+            ColonBlink.Checked = ("1" == cf["ColonBlink"].Trim());
+            ColonBlink_Click(this, EventArgs.Empty);
+            MenuShowDigitalClock.Checked = ("0" != cf["ShowDigitalClock"].Trim());
+            MenuShowDigitalClock_Click(this, EventArgs.Empty);
+
+            // 开机自动运行：注册表中是否有该项
+            try
+            {
+                RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+                checkBoxAutoRun.Checked = (key != null && key.GetValue(Application.ProductName) != null);
+            }
+            catch
+            {
+            }
+
+            // 任务自动运行、随机播放自动运行
+            if ("1" == cf["TaskAutoRun"].Trim())
+            {
+                checkBoxTaskAutoRun.Checked = true;
+                StartTasks(false);
+            }
+            if ("1" == cf["SuiJiAutoRun"].Trim())
+            {
+                checkBoxSuiJiAutoRun.Checked = true;
+                btnRandomPlayMusic_Click(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// 从数据库读取播放方案
+        /// </summary>
+        private void ReadFangAnFromMdb()
+        {
+            // 重新填充时不触发方案切换事件
+            comboBoxPlayFangAn.SelectedIndexChanged -= comboBoxPlayFangAn_SelectedIndexChanged;
+            gdictFangAnNameAndID.Clear();
+            comboBoxPlayFangAn.Items.Clear();
+            comboBoxPlayFangAn.SelectedIndexChanged += comboBoxPlayFangAn_SelectedIndexChanged;
+            string strConn = Application.StartupPath + "\\Tasks.mdb";
+            if (false == File.Exists(strConn))
+            {
+                MessageBox.Show("找不到数据库：" + strConn, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strConn + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
+            try
+            {
+                myConn.Open();
+                OleDbCommand myCmd = myConn.CreateCommand();
+                myCmd.CommandText = "select * from fangan order by id asc";
+                OleDbDataReader myReader = myCmd.ExecuteReader();
+                while (myReader.Read())
+                {
+                    gdictFangAnNameAndID[myReader[1].ToString()] = myReader[0].ToString();
+                    comboBoxPlayFangAn.Items.Add(myReader[1].ToString());
+                }
+                myConn.Close();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("加载数据库时（播放方案表）遇到小问题，请继续：" + ex.Message, "消息提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            finally
+            {
+                myConn.Close();
+            }
+        }
+
+        /// <summary>
+        /// 从数据库读取该播放方案的定时播放任务
+        /// </summary>
+        private void ReadTasksFromMdb(string sFangAnID)
+        {
+            string strConn = Application.StartupPath + "\\Tasks.mdb";
+            if (false == File.Exists(strConn))
+            {
+                MessageBox.Show("找不到数据库：" + strConn, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strConn + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
+            try
+            {
+                myConn.Open();
+                OleDbCommand myCmd = new OleDbCommand("select * from tasks where FangAnID = ? order by id asc", myConn);
+                myCmd.Parameters.AddWithValue("@FangAnID", sFangAnID);
+                OleDbDataReader myReader = myCmd.ExecuteReader();
+                while (myReader.Read())
+                {
+                    // tasks: id,Checked,Name,TaskTime,RunType,Weekly,Music,StopTime,PlayListMode,FangAnID,YinLiang
+                    dataGridViewTasks.Rows.Add(myReader[0], myReader[1], myReader[2], myReader[3], myReader[7],
+                        myReader[4], myReader[5], myReader[6], myReader[8], myReader[10]);
+                }
+                myConn.Close();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("加载数据库时（自动任务表）遇到小问题，请继续：" + ex.Message, "消息提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            finally
+            {
+                myConn.Close();
+            }
+        }
+
+        /// <summary>
+        /// 从数据库读取手动播放任务
+        /// </summary>
+        private void ReadShouDongTasksFromMdb()
+        {
+            string strConn = Application.StartupPath + "\\Tasks.mdb";
+            if (false == File.Exists(strConn))
+            {
+                MessageBox.Show("找不到数据库：" + strConn, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strConn + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
+            try
+            {
+                myConn.Open();
+                OleDbCommand myCmd = myConn.CreateCommand();
+                myCmd.CommandText = "select * from ShouDongTasks order by id asc";
+                OleDbDataReader myReader = myCmd.ExecuteReader();
+                while (myReader.Read())
+                {
+                    // ShouDongTasks: id,Name,Music,StopTime,PlayListMode
+                    dataGridViewShouDong.Rows.Add(myReader[0], myReader[1], myReader[2], myReader[3], myReader[4]);
+                }
+                myConn.Close();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("加载数据库时（手动任务表）遇到小问题，请继续：" + ex.Message, "消息提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            finally
+            {
+                myConn.Close();
+            }
+        }
+
+        /// <summary>
+        /// 用随机播放的播放器播放音乐：按@@分隔的音乐列表，或者一个音乐文件
+        /// </summary>
+        protected void PlayMusic(string sMusic, int nYinLiang, bool bShuffle, bool bLoop)
+        {
+            StopAllMediaPlayers();
+            // 播放列表占用了随机播放的播放器，随机播放模式就此结束
+            gbRandomStarted = false;
+            sMusic = sMusic.Trim();
+            if (string.IsNullOrEmpty(sMusic)) return;
+            axWindowsMediaPlayerSuiJi.settings.volume = nYinLiang;
+            if (rbShengDaoJunHeng.Checked)
+            {
+                axWindowsMediaPlayerSuiJi.settings.balance = 0;
+            }
+            else if (rbShengDaoZuo.Checked)
+            {
+                axWindowsMediaPlayerSuiJi.settings.balance = -1;
+            }
+            else if (rbShengDaoYou.Checked)
+            {
+                axWindowsMediaPlayerSuiJi.settings.balance = 1;
+            }
+            try
+            {
+                axWindowsMediaPlayerSuiJi.currentPlaylist = axWindowsMediaPlayerSuiJi.newPlaylist("playlistSJ", "");
+                foreach (string sMusicFile in sMusic.Split(new string[] { "@@" }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    axWindowsMediaPlayerSuiJi.currentPlaylist.appendItem(axWindowsMediaPlayerSuiJi.newMedia(sMusicFile));
+                }
+                axWindowsMediaPlayerSuiJi.settings.setMode("shuffle", bShuffle);
+                axWindowsMediaPlayerSuiJi.settings.setMode("loop", bLoop);
+                axWindowsMediaPlayerSuiJi.Ctlcontrols.play();
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("播放出错！请重新选择音乐文件！", "消息提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            }
+        }
+
+        /// <summary>
+        /// 停止所有播放器
+        /// </summary>
+        private void StopAllMediaPlayers()
+        {
+            axWindowsMediaPlayerSuiJi.Ctlcontrols.stop();
+            axWindowsMediaPlayerChongFu.Ctlcontrols.stop();
+            axWindowsMediaPlayerShouDong.Ctlcontrols.stop();
+        }
+
+        /// <summary>
+        /// 阻止电脑休眠：true 阻止；false 恢复
+        /// </summary>
+        private void ZuZhiPCXiuMian(bool bZuZhi)
+        {
+            if (bZuZhi)
+            {
+                SetThreadExecutionState(ES_CONTINUOUS | ES_SYSTEM_REQUIRED);
+            }
+            else
+            {
+                SetThreadExecutionState(ES_CONTINUOUS);
+            }
+        }
+
+        /// <summary>
+        /// 浏览音乐文件，添加到任务的音乐列表
+        /// </summary>
+        private void btnMusicPath_Click(object sender, EventArgs e)
+        {
+            OpenFileDialog dialog = new OpenFileDialog();
+            if (!string.IsNullOrEmpty(gsMusicDialogPath) && Directory.Exists(gsMusicDialogPath))
+            {
+                dialog.InitialDirectory = gsMusicDialogPath;
+            }
+            else
+            {
+                dialog.InitialDirectory = Application.StartupPath + @"\music";
+            }
+            dialog.Filter = "mp3-wav-wma-mp4(*.mp3;*.wav;*.wma;*.mp4)|*.mp3;*.wav;*.wma;*.mp4";
+            dialog.RestoreDirectory = true;
+            if (dialog.ShowDialog() == DialogResult.OK)
+            {
+                gsMusicDialogPath = Path.GetDirectoryName(dialog.FileName);
+                AddFileToListViewTaskMusic(dialog.FileName);
+            }
+        }
+
+        /// <summary>
+        /// 收缩或展开任务列表
+        /// </summary>
+        private void btnSuoFang_Click(object sender, EventArgs e)
+        {
+            if ("收缩任务" == btnSuoFang.Text)
+            {
+                dataGridViewTasks.Height = 114;
+                btnSuoFang.Text = "展开任务";
+            }
+            else
+            {
+                dataGridViewTasks.Height = dataGridViewTasks.Parent.ClientSize.Height - dataGridViewTasks.Top - 6;
+                btnSuoFang.Text = "收缩任务";
+            }
+        }
+
+        private void btnCancelModifyShouDong_Click(object sender, EventArgs e)
+        {
+            this.btnAddTaskShouDong.Text = "添加任务";
+            this.btnCancelModifyShouDong.Visible = false;
+        }
+
         private void btnAddTask_Click(object sender, EventArgs e)
         {
             if ("添加任务" == btnAddTask.Text)
