@@ -35,11 +35,11 @@ namespace PlayMusicByTimer
             this.labelName.AutoSize = true;
             this.labelName.Location = new Point(20, 20);
             this.labelName.Name = "labelName";
-            this.labelName.Text = Application.ProductName;
+            this.labelName.Text = typeof(About).Assembly.GetName().Name;
             this.labelVersion.AutoSize = true;
             this.labelVersion.Location = new Point(20, 45);
             this.labelVersion.Name = "labelVersion";
-            this.labelVersion.Text = "版本：" + Application.ProductVersion;
+            this.labelVersion.Text = "版本：" + typeof(About).Assembly.GetName().Version;
             this.labelInfo.Location = new Point(20, 70);
             this.labelInfo.Name = "labelInfo";
             this.labelInfo.Size = new Size(320, 40);

@@ -928,6 +928,8 @@ namespace PlayMusicByTimer
                 else
                 {
                     eachRow.Cells["StopTimeShouDong"].Value = "";
+                    // The UPDATE below takes sStopPlayTime, so an unticked box must save no time.
+                    sStopPlayTime = "";
                 }
                 eachRow.Cells["MusicShouDong"].Value = sTaskName + ".lst";//除去时间点
                 // The old entry is cleared before the new one is written. If the name did not

@@ -621,6 +621,7 @@ namespace PlayMusicByTimer
             this.splitContainer1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.splitContainer1.Orientation = System.Windows.Forms.Orientation.Horizontal;
             this.splitContainer1.Size = new System.Drawing.Size(884, 693);
+            this.splitContainer1.Panel1MinSize = 1;
             this.splitContainer1.SplitterDistance = 240;
             this.splitContainer1.Name = "splitContainer1";
             this.digitalClockCtrl1.Dock = System.Windows.Forms.DockStyle.Fill;
