@@ -264,7 +264,7 @@ namespace PlayMusicByTimer
                 while (myReader.Read())
                 {
                     // tasks: id,Checked,Name,TaskTime,RunType,Weekly,Music,StopTime,PlayListMode,FangAnID,YinLiang
-                    dataGridViewTasks.Rows.Add(myReader[0], myReader[1], myReader[2], myReader[3], myReader[7],
+                    dataGridViewTasks.Rows.Add(myReader[0], Convert.ToInt32(myReader[1]), myReader[2], myReader[3], myReader[7],
                         myReader[4], myReader[5], myReader[6], myReader[8], myReader[10]);
                 }
                 myConn.Close();

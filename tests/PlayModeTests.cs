@@ -91,6 +91,10 @@ namespace PlayMusicByTimer.Tests
                 app.ClickRow("dataGridViewShouDong", 0);
                 app.Drop("listViewTaskMusicShouDong_DragDrop", App.Wav("a.wav", 300));
                 app.Click("toolStripMenuItemXiuGaiShouDong");
+                app.Click("btnCancelModifyShouDong");
+                Assert.Equal("添加任务", app.Get<Button>("btnAddTaskShouDong").Text);
+                Assert.False(app.Get<Button>("btnCancelModifyShouDong").Visible);
+                app.Click("toolStripMenuItemXiuGaiShouDong");
                 app.Get<CheckBox>("cbStopPlayTimeShouDong").Checked = false;
                 app.Click("btnAddTaskShouDong");
                 Assert.True(app.Said("修改任务成功！"));

@@ -55,7 +55,13 @@ namespace PlayMusicByTimer.Tests
             {
                 app.ClickRow("dataGridViewTasks", 0);
                 Assert.Equal(new[] { wav }, app.Column("listViewTaskMusic", 2));
+                DataGridView grid = app.Get<DataGridView>("dataGridViewTasks");
+                app.Click("btnSuoFang");
+                Assert.Equal("收缩任务", app.Get<Button>("btnSuoFang").Text);
+                Assert.True(grid.Height > 114);
                 app.Click("修改任务MToolStripMenuItem");
+                Assert.Equal(114, grid.Height);
+                Assert.Equal("展开任务", app.Get<Button>("btnSuoFang").Text);
                 Assert.Equal("修改任务", app.Get<Button>("btnAddTask").Text);
                 app.Get<TextBox>("tbTaskName").Text = "午睡";
                 app.Click("btnAddTask");
