@@ -173,10 +173,17 @@ namespace PlayMusicByTimer
             else if ("60" == sLiangDu) { menuLiangDuQian_Click(this, EventArgs.Empty); }
             else if ("90" == sLiangDu) { menuLiangDuNong_Click(this, EventArgs.Empty); }
             else if ("150" == sLiangDu) { menuLiangDuShen_Click(this, EventArgs.Empty); }
-            ShowMicroSec.Checked = ("1" == cf["ShowMicroSec"].Trim());
-            ShowMicroSec_Click(this, EventArgs.Empty);
-            ColonBlink.Checked = ("1" == cf["ColonBlink"].Trim());
-            ColonBlink_Click(this, EventArgs.Empty);
+            if ("1" == cf["ShowMicroSec"].Trim())
+            {
+                ShowMicroSec.Checked = true;
+                ShowMicroSec_Click(this, EventArgs.Empty);
+            }
+            if ("1" == cf["ColonBlink"].Trim())
+            {
+                ColonBlink.Checked = true;
+                ColonBlink_Click(this, EventArgs.Empty);
+            }
+            // 无论显示与否都经过菜单事件，窗体高度由它设定（780 或 515）
             MenuShowDigitalClock.Checked = ("0" != cf["ShowDigitalClock"].Trim());
             MenuShowDigitalClock_Click(this, EventArgs.Empty);
 
