@@ -297,14 +297,12 @@ namespace PlayMusicByTimer
                     iNumber++;
                     myListViewItem1.SubItems[0].Text = iNumber.ToString();
 
-                    // The view shows the dropped source path, while the file itself is copied into
-                    // the music folder below. Reopening the tab lists the copies instead.
-                    myListViewItem1.SubItems.Add(sFileNameFullTemp);    // 音乐文件
+                    string sFileName1 = sMusicFolder + Path.GetFileName(sFileNameFullTemp);
+                    myListViewItem1.SubItems.Add(sFileName1);    // 音乐文件（复制到音乐文件夹后的路径）
 
                     listViewMusic.Items.Add(myListViewItem1);       // 将该项添加到列表框中
 
                     FileInfo fileInfo_tmp1 = new FileInfo(sFileNameFullTemp);
-                    string sFileName1 = sMusicFolder + Path.GetFileName(sFileNameFullTemp);
                     // With overwrite set, a same-named file already in the music folder is
                     // replaced.
                     fileInfo_tmp1.CopyTo(sFileName1, true);

@@ -230,8 +230,7 @@ namespace PlayMusicByTimer
                 return;
             }
 
-            // Volume and balance are applied before PlayMusic is called, so the settings hold for
-            // the whole run.
+            // The volume box's value is handed to PlayMusic, which sets it for the whole run.
             int nVolumn = Decimal.ToInt32(nudYinLiangSuiJi.Value);
             axWindowsMediaPlayerSuiJi.settings.volume = nVolumn;
 
@@ -261,7 +260,7 @@ namespace PlayMusicByTimer
 
             // Identical to the loop button except for the last argument: false here plays the list
             // once through.
-            PlayMusic(sMusicFilesAll, 100, false, false);
+            PlayMusic(sMusicFilesAll, nVolumn, false, false);
         }
 
         private void btnPlayMusicXunHuan_Click(object sender, EventArgs e)
@@ -310,7 +309,7 @@ namespace PlayMusicByTimer
                 sMusicFilesAll = sMusicFilesAll + "@@";
             }
             // The last argument is true here, so the same list is played in a loop.
-            PlayMusic(sMusicFilesAll, 100, false, true);
+            PlayMusic(sMusicFilesAll, nVolumn, false, true);
         }
 
         #endregion

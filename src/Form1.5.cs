@@ -79,13 +79,13 @@ namespace PlayMusicByTimer
         /// <returns></returns>
         private void GetTaskNamesFromTaskListShouDong()
         {
+            this.glistTaskNamesShouDong.Clear();
+
             int iRowCountI = this.dataGridViewShouDong.RowCount;
             if (0 == iRowCountI)
             {
                 return;
             }
-
-            this.glistTaskNamesShouDong.Clear();
 
             foreach (DataGridViewRow dr in this.dataGridViewShouDong.Rows)
             {
@@ -384,8 +384,9 @@ namespace PlayMusicByTimer
                         this.rtbRecordShouDong.AppendText(sStartTime + "\r\n");
                         this.rtbRecordShouDong.AppendText("本次手动播放任务结束\r\n");
 
-                        // This is one of three places that re-enable the start button. The others
-                        // are the stop button and the stop-time tick.
+                        // This is one of three places that re-enable the start button and stop the
+                        // stop-time timer. The others are the stop button and the stop-time tick.
+                        this.timerShouDongTingZhi.Stop();
                         this.btnStartShouDong.Enabled = true;
                     }
                 }
@@ -969,10 +970,6 @@ namespace PlayMusicByTimer
 
 
             int iCountI = this.listViewRiQi_NoDingShiBoFang.Items.Count;
-            if (0 == iCountI)
-            {
-                return;
-            }
 
             ListViewItem dt = new ListViewItem();
             dt.SubItems.Clear();

@@ -22,8 +22,15 @@ namespace PlayMusicByTimer.Tests
                 Assert.True(App.WaitUntil(() => started >= 3));
                 app.Click("btnStopMusic");
 
+                app.Get<NumericUpDown>("nudYinLiangSuiJi").Value = 40;
+                app.Click("btnPlayMusicXunHuan");
+                Assert.Equal(40, player.settings.volume);
+                app.Click("btnStopMusic");
+
                 started = 0;
+                player.settings.volume = 100;
                 app.Click("btnPlayMusicYiCi");
+                Assert.Equal(40, player.settings.volume);
                 Assert.True(App.WaitUntil(() => !player.status.Contains("正在播放")));
                 App.Pump(500);
                 Assert.Equal(2, started);
@@ -67,8 +74,10 @@ namespace PlayMusicByTimer.Tests
                 app.Get<TextBox>("tbTaskNameShouDong").Text = "升旗";
                 app.Drop("listViewTaskMusicShouDong_DragDrop", App.Wav("a.wav", 300));
                 app.Get<RadioButton>("rbPlayListSuiJiYiCiShouDong").Checked = true;
+                app.Get<CheckBox>("cbStopPlayTimeShouDong").Checked = true;
+                app.Get<DateTimePicker>("dtpStopPlayTimeShouDong").Value = DateTime.Today.AddHours(23);
                 app.Click("btnAddTaskShouDong");
-                Assert.Equal(new[] { "升旗|升旗.lst||随机一次" }, App.Sql("select Name,Music,StopTime,PlayListMode from ShouDongTasks"));
+                Assert.Equal(new[] { "升旗|升旗.lst|23:00:00|随机一次" }, App.Sql("select Name,Music,StopTime,PlayListMode from ShouDongTasks"));
 
                 app.Get<RadioButton>("rbPlayListShunXuYiCiShouDong").Checked = true;
                 app.ClickRow("dataGridViewShouDong", 0);
@@ -76,8 +85,10 @@ namespace PlayMusicByTimer.Tests
 
                 app.Click("btnStartShouDong");
                 Assert.False(app.Get<Button>("btnStartShouDong").Enabled);
+                Assert.True(app.Get<Timer>("timerShouDongTingZhi").Enabled);
                 Assert.True(App.WaitUntil(() => app.Get<RichTextBox>("rtbRecordShouDong").Text.Contains("本次手动播放任务结束")));
                 Assert.True(app.Get<Button>("btnStartShouDong").Enabled);
+                Assert.False(app.Get<Timer>("timerShouDongTingZhi").Enabled);
             }
         }
 

@@ -256,6 +256,12 @@ namespace PlayMusicByTimer.Tests
                 app.Click("btnAddTask");
                 Assert.True(app.Said("不可以设置过去的时间！"));
                 Assert.Equal(new[] { "早操" }, App.Sql("select Name from tasks"));
+
+                // A cleared manual task's name is free again.
+                app.Click("toolStripMenuItemQingKongShouDong");
+                app.FillTask("升旗", DateTime.Now.AddHours(1), false, wav);
+                app.Click("btnAddTask");
+                Assert.Equal(new[] { "早操", "升旗" }, App.Sql("select Name from tasks"));
             }
         }
 

@@ -80,6 +80,10 @@ namespace PlayMusicByTimer.Tests
             {
                 app.Get<DateTimePicker>("dtpNoDingShiBoFang").Value = DateTime.Today;
                 app.Click("btnAddNoPlayRiQi");
+                app.SelectItems("listViewRiQi_NoDingShiBoFang", 0);
+                app.Click("删除DToolStripMenuItem4");
+                app.Click("btnAddNoPlayRiQi");
+                Assert.False(app.Said("您已经添加过该日期"));
                 Assert.Equal(new[] { DateTime.Today.ToString("yyyy-MM-dd") }, app.Column("listViewRiQi_NoDingShiBoFang", 1));
                 CheckBox enable = app.Get<CheckBox>("cbNoDingShiBoFang");
                 enable.Checked = true;
@@ -122,20 +126,24 @@ namespace PlayMusicByTimer.Tests
         }
 
         [Fact]
-        public void MusicLibrary_CopiesDroppedFilesAndDeletesThem()
+        public void MusicLibrary_CopiesDroppedFilesAndDeletesOnlyTheCopies()
         {
             using (App app = new App())
             {
-                app.Drop("listViewMusic_DragDrop", App.Wav("lib.wav", 300));
+                string original = App.Wav("lib.wav", 300);
                 string copy = Path.Combine(App.Dir, "music", "lib.wav");
-                Assert.True(File.Exists(copy));
-
                 app.Get<TabControl>("tabControl1").SelectedIndex = 6;
-                Assert.Single(app.Column("listViewMusic", 1));
+                app.Drop("listViewMusic_DragDrop", original);
+                Assert.True(File.Exists(copy));
                 app.SelectItems("listViewMusic", 0);
                 app.Click("btnDeleteMusic");
                 Assert.False(File.Exists(copy));
                 Assert.Empty(app.Column("listViewMusic", 1));
+
+                app.Drop("listViewMusic_DragDrop", original);
+                app.Click("btnClearMusic");
+                Assert.False(File.Exists(copy));
+                Assert.True(File.Exists(original));
             }
         }
 
