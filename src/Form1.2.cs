@@ -817,10 +817,12 @@ namespace PlayMusicByTimer
             {
                 listViewTaskMusic.BeginUpdate();    // 启动上下移动
                 int count = listViewTaskMusic.SelectedItems.Count;
-                foreach (ListViewItem item in listViewTaskMusic.SelectedItems)
+                // A copy of the selection is walked and each index looked up anew: the items move
+                // while the loop runs.
+                foreach (ListViewItem item in new System.Collections.ArrayList(listViewTaskMusic.SelectedItems))
                 {
                     ListViewItem tmp = item;
-                    int index = item.Index;
+                    int index = listViewTaskMusic.Items.IndexOf(item);
 
                     listViewTaskMusic.Items.RemoveAt(index);
                     // For one selected item at index i, RemoveAt and then Insert at i + 1 moves it

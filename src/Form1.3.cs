@@ -1078,10 +1078,12 @@ namespace PlayMusicByTimer
                 {
                     this.listViewPlayListMusic.BeginUpdate();   //停止呈现
                     int count = this.listViewPlayListMusic.SelectedItems.Count;
-                    foreach (ListViewItem temp in this.listViewPlayListMusic.SelectedItems)
+                    // A copy of the selection is walked and each index looked up anew: the items
+                    // move while the loop runs.
+                    foreach (ListViewItem temp in new System.Collections.ArrayList(this.listViewPlayListMusic.SelectedItems))
                     {
                         ListViewItem keep = temp;
-                        int iInsert = temp.Index;
+                        int iInsert = this.listViewPlayListMusic.Items.IndexOf(temp);
                         this.listViewPlayListMusic.Items.RemoveAt(iInsert);
                         this.listViewPlayListMusic.Items.Insert(iInsert + count, keep);
                     }

@@ -535,10 +535,12 @@ namespace PlayMusicByTimer
 
                 int iCountI = listViewTaskMusicShouDong.SelectedItems.Count;
 
-                foreach (ListViewItem item in listViewTaskMusicShouDong.SelectedItems)
+                // A copy of the selection is walked and each index looked up anew: the items move
+                // while the loop runs.
+                foreach (ListViewItem item in new System.Collections.ArrayList(listViewTaskMusicShouDong.SelectedItems))
                 {
                     ListViewItem lvitem = item;
-                    int index = item.Index;
+                    int index = listViewTaskMusicShouDong.Items.IndexOf(item);
                     listViewTaskMusicShouDong.Items.RemoveAt(index);
                     // Each selected item is put back n places further on, where n is the number of
                     // selected items, so it lands past the rest of a contiguous block. For

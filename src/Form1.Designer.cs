@@ -759,8 +759,6 @@ namespace PlayMusicByTimer
             this.id.Name = "id";
             this.Checked.HeaderText = "执行";
             this.Checked.Width = 40;
-            this.Checked.TrueValue = 1;
-            this.Checked.FalseValue = 0;
             this.Checked.Name = "Checked";
             this.TaskName.HeaderText = "任务名称";
             this.TaskName.Width = 100;

@@ -271,7 +271,7 @@ namespace PlayMusicByTimer
                 while (myReader.Read())
                 {
                     // tasks: id,Checked,Name,TaskTime,RunType,Weekly,Music,StopTime,PlayListMode,FangAnID,YinLiang
-                    dataGridViewTasks.Rows.Add(myReader[0], Convert.ToInt32(myReader[1]), myReader[2], myReader[3], myReader[7],
+                    dataGridViewTasks.Rows.Add(myReader[0], Convert.ToInt32(myReader[1]) == 1, myReader[2], myReader[3], myReader[7],
                         myReader[4], myReader[5], myReader[6], myReader[8], myReader[10]);
                 }
                 myConn.Close();
@@ -593,7 +593,7 @@ namespace PlayMusicByTimer
 
                 int n = dataGridViewTasks.Rows.Add();
                 DataGridViewRow newRow = dataGridViewTasks.Rows[n];
-                newRow.Cells["Checked"].Value = 1;
+                newRow.Cells["Checked"].Value = true;
                 newRow.Cells["TaskName"].Value = strTaskName;
                 newRow.Cells["Time"].Value = strTime;
                 if (true == cbStopPlayTime.Checked)
@@ -646,7 +646,7 @@ namespace PlayMusicByTimer
 
                         myConn.Open();
                         OleDbCommand command = new OleDbCommand("INSERT INTO tasks (Checked,Name,TaskTime,RunType,Weekly,Music,StopTime,PlayListMode,FangAnID,YinLiang) values (?,?,?,?,?,?,?,?,?,?)", myConn);
-                        command.Parameters.AddWithValue("@Checked", row.Cells["Checked"].Value.ToString());
+                        command.Parameters.AddWithValue("@Checked", Convert.ToInt32(row.Cells["Checked"].Value).ToString());
                         command.Parameters.AddWithValue("@Name", row.Cells["TaskName"].Value.ToString());
                         command.Parameters.AddWithValue("@TaskTime", row.Cells["Time"].Value.ToString());
                         command.Parameters.AddWithValue("@RunType", row.Cells["RunType"].Value.ToString());
@@ -838,7 +838,7 @@ namespace PlayMusicByTimer
                 }
 
                 DataGridViewRow row = dataGridViewTasks.CurrentRow;
-                row.Cells["Checked"].Value = 1;
+                row.Cells["Checked"].Value = true;
                 row.Cells["TaskName"].Value = strTaskName;
                 row.Cells["Time"].Value = strTime;
                 if (true == cbStopPlayTime.Checked)
@@ -1222,12 +1222,14 @@ namespace PlayMusicByTimer
             glistTasks.Clear();
             gListTaskStopTimes.Clear();
 
+            // A click on a 执行 box is committed only when the grid ends its edit.
+            dataGridViewTasks.EndEdit();
             for (int i = 0; i < iTasksCount; i++)
             {
                 DataGridViewRow row = dataGridViewTasks.Rows[i];
-                // Only rows whose Checked cell reads "1" are loaded. The add and edit paths always
-                // write 1.
-                if ("1" == row.Cells["Checked"].Value.ToString())
+                // Only rows whose Checked box is ticked (true) are loaded. The add and edit paths
+                // always tick it.
+                if (Convert.ToBoolean(row.Cells["Checked"].Value))
                 {
                     structTask task = new structTask();
                     task.sName = "";

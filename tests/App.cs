@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -125,6 +126,19 @@ namespace PlayMusicByTimer.Tests
             view.CurrentCell = view.Rows[row].Cells.Cast<DataGridViewCell>().First(c => c.Visible);
             view.Rows[row].Selected = true;
             Call(grid + "_CellClick", view, new DataGridViewCellEventArgs(view.CurrentCell.ColumnIndex, row));
+        }
+
+        /// <summary>A mouse click in the middle of a grid cell, through the grid's own mouse handling.</summary>
+        public void ClickCell(string grid, string column, int row)
+        {
+            DataGridView view = Get<DataGridView>(grid);
+            Rectangle cell = view.GetCellDisplayRectangle(view.Columns[column].Index, row, false);
+            MouseEventArgs mouse = new MouseEventArgs(MouseButtons.Left, 1, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0);
+            foreach (string handler in new[] { "OnMouseDown", "OnMouseUp", "OnMouseClick" })
+            {
+                view.GetType().GetMethod(handler, Private, null, new[] { typeof(MouseEventArgs) }, null).Invoke(view, new object[] { mouse });
+            }
+            Pump(20);
         }
 
         public void SelectItems(string listView, params int[] indexes)

@@ -130,11 +130,14 @@ namespace PlayMusicByTimer.Tests
                 app.SelectItems("listViewTaskMusic", 0);
                 app.Click("下移XToolStripMenuItem");
                 Assert.Equal(new[] { "a.wav", "b.wav", "c.wav" }, app.Column("listViewTaskMusic", 1));
+                app.SelectItems("listViewTaskMusic", 0, 1);
+                app.Click("下移XToolStripMenuItem");
+                Assert.Equal(new[] { "c.wav", "a.wav", "b.wav" }, app.Column("listViewTaskMusic", 1));
                 Assert.Equal(new[] { "1", "2", "3" }, app.Column("listViewTaskMusic", 0));
 
                 app.Get<TextBox>("tbTaskName").Text = "午休";
                 app.Click("btnUpdateMusicList");
-                Assert.Equal(a + "@@" + b + "@@" + c + "@@", app.Config("午休"));
+                Assert.Equal(c + "@@" + a + "@@" + b + "@@", app.Config("午休"));
             }
         }
 
@@ -286,6 +289,32 @@ namespace PlayMusicByTimer.Tests
                 app.Click("btnStartTasks");
                 Assert.True(app.Said("您还没有注册，却多于2个任务"));
                 Assert.True(app.Get<Button>("btnStartTasks").Enabled);
+            }
+        }
+
+        [Fact]
+        public void ExecuteColumn_ShowsTasksTickedAndAnUntickedTaskIsLeftOutOfStart()
+        {
+            App.Fresh();
+            App.SeedTask("早操", "08:00:00", "循环", "周1", "", "a.wav@@");
+            App.SeedTask("午休", "12:00:00", "循环", "周1", "", "a.wav@@");
+            using (App app = new App(false))
+            {
+                DataGridView grid = app.Get<DataGridView>("dataGridViewTasks");
+                Assert.All(grid.Rows.Cast<DataGridViewRow>(), row => Assert.Equal(true, row.Cells["Checked"].FormattedValue));
+
+                app.ClickCell("dataGridViewTasks", "Checked", 1);
+                app.Click("btnStartTasks");
+                Assert.True(app.Said("1个任务已经开始运行"));
+                Assert.Equal("早操", App.Field<string>(app.Get<System.Collections.IList>("glistTasks")[0], "sName"));
+                Assert.Equal(1, app.Count("glistTasks"));
+                app.Click("btnCancleTasks");
+
+                app.ClickCell("dataGridViewTasks", "Checked", 1);
+                app.Click("btnStartTasks");
+                Assert.True(app.Said("2个任务已经开始运行"));
+                app.Click("btnCancleTasks");
+                Assert.Equal(new[] { "1", "1" }, App.Sql("select Checked from tasks"));
             }
         }
 
