@@ -162,6 +162,8 @@ namespace PlayMusicByTimer.Tests
             using (App app = new App(false))
             {
                 AssertClock(app);
+                app.Click("MenuShowDigitalClock");
+                Assert.Equal(240, app.Get<SplitContainer>("splitContainer1").Panel1.Height);
             }
         }
 
