@@ -853,11 +853,10 @@ namespace PlayMusicByTimer
 
             //检查右边列表中是否有选中的音乐
             int nCount = this.listViewPlayListMusic.Items.Count;
-            // There is no return after this message, so an empty playlist is still saved as an
-            // empty string.
             if (nCount == 0)
             {
                 MessageBox.Show("请将多个音乐文件拖入到右边的播放列表！", "消息提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
             }
 
 
@@ -1016,9 +1015,14 @@ namespace PlayMusicByTimer
 
             if (MessageBox.Show("是否要删除选中行？", "删除确认", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
             {
-                // Only the name is removed from the list. The stored "PlayList" value is rewritten
-                // when a playlist is next saved.
+                // The stored "PlayList" value is rewritten from the names left, as 保存 writes it.
                 this.listBoxPlayListName.Items.Remove(this.listBoxPlayListName.SelectedItem);
+                string sPlayLists = string.Empty;
+                foreach (object oName in this.listBoxPlayListName.Items)
+                {
+                    sPlayLists = sPlayLists + oName.ToString() + "@@";
+                }
+                cf["PlayList"] = sPlayLists;
                 if (this.listBoxPlayListName.Items.Count > 0)
                 {
                     // Selecting the first remaining name reloads its music through the selection

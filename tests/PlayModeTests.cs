@@ -129,9 +129,27 @@ namespace PlayMusicByTimer.Tests
                 Assert.Equal(a + "@@" + b + "@@", app.Config("PlayList_早操"));
                 Assert.Equal("PlayList_早操@@", app.Config("PlayList"));
 
+                // 保存 with an empty music list only says so and keeps the saved list.
+                app.Click("清空CToolStripMenuItem3");
+                app.Messages.Clear();
+                app.Click("btnSavePlayListName");
+                Assert.Equal(new[] { "消息提示|请将多个音乐文件拖入到右边的播放列表！" }, app.Messages);
+                Assert.Equal(a + "@@" + b + "@@", app.Config("PlayList_早操"));
+
+                // 删除 a saved name: the stored names are those left, so the tasks tab no longer offers it.
+                app.Get<TextBox>("textBoxName").Text = "课间";
+                app.Click("btnAddPlayListName");
+                names.SelectedIndex = 1;
+                app.Drop("ListViewPlayListMusic_DragDrop", a);
+                app.Click("btnSavePlayListName");
+                Assert.Equal("PlayList_早操@@PlayList_课间@@", app.Config("PlayList"));
+                app.Click("删除DToolStripMenuItem2");
+                Assert.Equal("PlayList_早操@@", app.Config("PlayList"));
+
                 TabControl tabs = app.Get<TabControl>("tabControl1");
                 tabs.SelectedIndex = 4;
                 tabs.SelectedIndex = 0;
+                Assert.Equal(new[] { "当前任务的音乐播放列表", "PlayList_早操" }, app.Get<ComboBox>("comboBoxPlayList").Items.Cast<string>());
                 app.Get<ComboBox>("comboBoxPlayList").SelectedItem = "PlayList_早操";
                 Assert.Equal(new[] { a, b }, app.Column("listViewTaskMusic", 2));
             }

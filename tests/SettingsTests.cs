@@ -251,6 +251,7 @@ namespace PlayMusicByTimer.Tests
                 app.Get<TextBox>("textBoxName").Text = "早操";
                 app.Click("btnAddPlayListName");
                 app.Get<ListBox>("listBoxPlayListName").SelectedIndex = 0;
+                app.Drop("ListViewPlayListMusic_DragDrop", a);
                 app.Click("btnSavePlayListName");
                 app.Get<DateTimePicker>("dtpNoDingShiBoFang").Value = DateTime.Today.AddDays(1);
                 app.Click("btnAddNoPlayRiQi");
