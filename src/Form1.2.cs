@@ -816,10 +816,11 @@ namespace PlayMusicByTimer
             if (listViewTaskMusic.SelectedItems.Count > 0 && listViewTaskMusic.SelectedItems[listViewTaskMusic.SelectedItems.Count - 1].Index < listViewTaskMusic.Items.Count - 1)
             {
                 listViewTaskMusic.BeginUpdate();    // 启动上下移动
-                int count = listViewTaskMusic.SelectedItems.Count;
-                // A copy of the selection is walked and each index looked up anew: the items move
-                // while the loop runs.
-                foreach (ListViewItem item in new System.Collections.ArrayList(listViewTaskMusic.SelectedItems))
+                // A copy of the selection is walked from the last item to the first and each index
+                // looked up anew: the items move while the loop runs.
+                System.Collections.ArrayList alSelected = new System.Collections.ArrayList(listViewTaskMusic.SelectedItems);
+                alSelected.Reverse();
+                foreach (ListViewItem item in alSelected)
                 {
                     ListViewItem tmp = item;
                     int index = listViewTaskMusic.Items.IndexOf(item);
@@ -827,7 +828,7 @@ namespace PlayMusicByTimer
                     listViewTaskMusic.Items.RemoveAt(index);
                     // For one selected item at index i, RemoveAt and then Insert at i + 1 moves it
                     // down one place. The condition keeps i + 1 within the shortened list.
-                    listViewTaskMusic.Items.Insert(index + count, tmp);
+                    listViewTaskMusic.Items.Insert(index + 1, tmp);
                 }
                 listViewTaskMusic.EndUpdate();      // 结束上下移动
             }

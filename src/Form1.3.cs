@@ -1081,15 +1081,16 @@ namespace PlayMusicByTimer
                     < this.listViewPlayListMusic.Items.Count - 1)    //如果下移不是最后一行
                 {
                     this.listViewPlayListMusic.BeginUpdate();   //停止呈现
-                    int count = this.listViewPlayListMusic.SelectedItems.Count;
-                    // A copy of the selection is walked and each index looked up anew: the items
-                    // move while the loop runs.
-                    foreach (ListViewItem temp in new System.Collections.ArrayList(this.listViewPlayListMusic.SelectedItems))
+                    // A copy of the selection is walked from the last item to the first and each
+                    // index looked up anew: the items move while the loop runs.
+                    System.Collections.ArrayList alSelected = new System.Collections.ArrayList(this.listViewPlayListMusic.SelectedItems);
+                    alSelected.Reverse();
+                    foreach (ListViewItem temp in alSelected)
                     {
                         ListViewItem keep = temp;
                         int iInsert = this.listViewPlayListMusic.Items.IndexOf(temp);
                         this.listViewPlayListMusic.Items.RemoveAt(iInsert);
-                        this.listViewPlayListMusic.Items.Insert(iInsert + count, keep);
+                        this.listViewPlayListMusic.Items.Insert(iInsert + 1, keep);
                     }
 
                     this.listViewPlayListMusic.EndUpdate();   //重新呈现

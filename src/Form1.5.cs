@@ -533,19 +533,17 @@ namespace PlayMusicByTimer
             {
                 listViewTaskMusicShouDong.BeginUpdate();
 
-                int iCountI = listViewTaskMusicShouDong.SelectedItems.Count;
-
-                // A copy of the selection is walked and each index looked up anew: the items move
-                // while the loop runs.
-                foreach (ListViewItem item in new System.Collections.ArrayList(listViewTaskMusicShouDong.SelectedItems))
+                // A copy of the selection is walked from the last item to the first and each index
+                // looked up anew: the items move while the loop runs.
+                System.Collections.ArrayList alSelected = new System.Collections.ArrayList(listViewTaskMusicShouDong.SelectedItems);
+                alSelected.Reverse();
+                foreach (ListViewItem item in alSelected)
                 {
                     ListViewItem lvitem = item;
                     int index = listViewTaskMusicShouDong.Items.IndexOf(item);
                     listViewTaskMusicShouDong.Items.RemoveAt(index);
-                    // Each selected item is put back n places further on, where n is the number of
-                    // selected items, so it lands past the rest of a contiguous block. For
-                    // example, a single selected item at 2 moves to 3.
-                    listViewTaskMusicShouDong.Items.Insert(index + iCountI, lvitem);
+                    // Each selected item is put back one place further on, past the next item.
+                    listViewTaskMusicShouDong.Items.Insert(index + 1, lvitem);
                 }
                 listViewTaskMusicShouDong.EndUpdate();
 

@@ -133,11 +133,17 @@ namespace PlayMusicByTimer.Tests
                 app.SelectItems("listViewTaskMusic", 0, 1);
                 app.Click("下移XToolStripMenuItem");
                 Assert.Equal(new[] { "c.wav", "a.wav", "b.wav" }, app.Column("listViewTaskMusic", 1));
-                Assert.Equal(new[] { "1", "2", "3" }, app.Column("listViewTaskMusic", 0));
+                // Selected items apart each move down one place.
+                string d = App.Wav("d.wav", 300), e = App.Wav("e.wav", 300);
+                app.Drop("ListViewTaskMusic_DragDrop", d, e);
+                app.SelectItems("listViewTaskMusic", 0, 3);
+                app.Click("下移XToolStripMenuItem");
+                Assert.Equal(new[] { "a.wav", "c.wav", "b.wav", "e.wav", "d.wav" }, app.Column("listViewTaskMusic", 1));
+                Assert.Equal(new[] { "1", "2", "3", "4", "5" }, app.Column("listViewTaskMusic", 0));
 
                 app.Get<TextBox>("tbTaskName").Text = "午休";
                 app.Click("btnUpdateMusicList");
-                Assert.Equal(c + "@@" + a + "@@" + b + "@@", app.Config("午休"));
+                Assert.Equal(a + "@@" + c + "@@" + b + "@@" + e + "@@" + d + "@@", app.Config("午休"));
             }
         }
 
