@@ -874,20 +874,21 @@ namespace PlayMusicByTimer
 
             MessageBox.Show("该播放列表保存成功！", "信息提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
 
-            //////////////////////////////////////////////////////////////
-            int nNumberOfList = this.listBoxPlayListName.Items.Count;
-            if (nNumberOfList > 0)
+            // The full list of names is rewritten on every save.
+            SavePlayListNames();
+        }
+
+        /// <summary>
+        /// 保存播放列表名称：按列表框的顺序，每个名称后加 "@@"；没有名称时为空
+        /// </summary>
+        private void SavePlayListNames()
+        {
+            string sPlayLists = string.Empty;
+            for (int i = 0; i < this.listBoxPlayListName.Items.Count; i++)
             {
-                // The full list of names is rewritten on every save, in listbox order, with the
-                // same "@@" format.
-                string sPlayLists = string.Empty;
-                for (int i = 0; i < nNumberOfList; i++)
-                {
-                    sPlayLists = sPlayLists + this.listBoxPlayListName.Items[i].ToString() + "@@";
-                }
-                cf["PlayList"] = sPlayLists;
+                sPlayLists = sPlayLists + this.listBoxPlayListName.Items[i].ToString() + "@@";
             }
-            ///////////////////////////////////////////////////////////////
+            cf["PlayList"] = sPlayLists;
         }
 
         private void 删除DToolStripMenuItem1_Click(object sender, EventArgs e)
@@ -1015,14 +1016,9 @@ namespace PlayMusicByTimer
 
             if (MessageBox.Show("是否要删除选中行？", "删除确认", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
             {
-                // The stored "PlayList" value is rewritten from the names left, as 保存 writes it.
+                // The stored "PlayList" value is rewritten from the names left.
                 this.listBoxPlayListName.Items.Remove(this.listBoxPlayListName.SelectedItem);
-                string sPlayLists = string.Empty;
-                foreach (object oName in this.listBoxPlayListName.Items)
-                {
-                    sPlayLists = sPlayLists + oName.ToString() + "@@";
-                }
-                cf["PlayList"] = sPlayLists;
+                SavePlayListNames();
                 if (this.listBoxPlayListName.Items.Count > 0)
                 {
                     // Selecting the first remaining name reloads its music through the selection
