@@ -675,7 +675,8 @@ namespace PlayMusicByTimer
                     // The grid is cleared and reloaded from the database so that the new row gets
                     // the id assigned on insert. Editing later needs the id cell filled.
                     dataGridViewTasks.Rows.Clear();
-                    ReadTasksFromMdb(gdictFangAnNameAndID[comboBoxPlayFangAn.Text]);
+                    // With no plan selected the task was filed under plan id "1", as above.
+                    ReadTasksFromMdb("" == comboBoxPlayFangAn.Text ? "1" : gdictFangAnNameAndID[comboBoxPlayFangAn.Text]);
                     // The grid is scrolled to the last row and that row selected only when there
                     // is more than one row.
                     if (dataGridViewTasks.Rows.Count > 1)

@@ -43,6 +43,18 @@ namespace PlayMusicByTimer.Tests
                     App.Sql("select Checked,Name,TaskTime,RunType,Weekly,Music,StopTime,PlayListMode,FangAnID,YinLiang from tasks"));
                 Assert.Equal(wav + "@@", app.Config("午休"));
             }
+
+            // No 默认播放方案 row: the plan box comes up empty and a new task is filed under plan 1.
+            App.Sql("UPDATE fangan SET MingCheng='工作日' WHERE id=1");
+            using (App app = new App(false))
+            {
+                Assert.Equal("", app.Get<ComboBox>("comboBoxPlayFangAn").Text);
+                app.FillTask("晚饭", DateTime.Today.AddHours(18), true, App.Wav("a.wav", 300));
+                app.Get<CheckBox>("cbFriday").Checked = true;
+                app.Click("btnAddTask");
+                Assert.Equal(new[] { "午休", "晚饭" }, app.Cells("dataGridViewTasks", "TaskName"));
+                Assert.Equal(new[] { "晚饭|1" }, App.Sql("select Name,FangAnID from tasks where Name='晚饭'"));
+            }
         }
 
         [Fact]
