@@ -584,6 +584,11 @@ namespace PlayMusicByTimer
                     DoSomethingBeforeClosing();
                 }
             }
+            else if (e.CloseReason == CloseReason.WindowsShutDown)
+            {
+                // Windows shutting down, also by the timed shutdowns, saves as a user's close does.
+                DoSomethingBeforeClosing();
+            }
         }
 
         private void DoSomethingBeforeClosing()

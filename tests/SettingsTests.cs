@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using AxWMPLib;
 using Microsoft.Win32;
@@ -272,6 +273,16 @@ namespace PlayMusicByTimer.Tests
                 Assert.Equal(1, app.Count("glistsNoDingShiBoFangRiQi"));
                 Assert.Equal("22:30:00", app.Get<DateTimePicker>("dtpAutoShutdownEveryday").Value.ToString("HH:mm:ss"));
                 Assert.False(app.Get<ToolStripMenuItem>("MenuZuiXiaoHua").Checked);
+            }
+
+            // Windows shutting down saves the lists as a user's close does.
+            using (App app = new App(false))
+            {
+                string c = App.Wav("c.wav", 300);
+                app.Drop("ListViewMusicFolder_DragDrop", c);
+                app.Form.GetType().GetMethod("OnFormClosing", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(app.Form, new object[] { new FormClosingEventArgs(CloseReason.WindowsShutDown, false) });
+                Assert.Equal(a + "@@" + b + "@@" + c + "@@", app.Config("SuiJiMusic"));
             }
         }
     }
