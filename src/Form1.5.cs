@@ -499,6 +499,7 @@ namespace PlayMusicByTimer
             int iCountI = this.listViewTaskMusicShouDong.Items.Count;
             if (0 == iCountI)
             {
+                listViewTaskMusicShouDong.EndUpdate();
                 return;
             }
 
@@ -553,6 +554,7 @@ namespace PlayMusicByTimer
             int iCountJ = this.listViewTaskMusicShouDong.Items.Count;
             if (0 == iCountJ)
             {
+                listViewTaskMusicShouDong.EndUpdate();
                 return;
             }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using AxWMPLib;
@@ -71,6 +72,17 @@ namespace PlayMusicByTimer.Tests
         {
             using (App app = new App())
             {
+                // 上移 and 下移 on the empty list leave it drawing: a file dropped next is laid out.
+                app.Get<TabControl>("tabControl1").SelectedIndex = 3;
+                foreach (string move in new[] { "上移SToolStripMenuItem1", "下移XToolStripMenuItem1" })
+                {
+                    app.Click("清空CToolStripMenuItem6");
+                    app.Click(move);
+                    app.Drop("listViewTaskMusicShouDong_DragDrop", App.Wav("a.wav", 300));
+                    Assert.NotEqual(Rectangle.Empty, app.Get<ListView>("listViewTaskMusicShouDong").Items[0].Bounds);
+                }
+                app.Click("清空CToolStripMenuItem6");
+
                 app.Get<TextBox>("tbTaskNameShouDong").Text = "升旗";
                 app.Drop("listViewTaskMusicShouDong_DragDrop", App.Wav("a.wav", 300));
                 app.Get<RadioButton>("rbPlayListSuiJiYiCiShouDong").Checked = true;
