@@ -304,8 +304,17 @@ namespace PlayMusicByTimer
 
                     FileInfo fileInfo_tmp1 = new FileInfo(sFileNameFullTemp);
                     // With overwrite set, a same-named file already in the music folder is
-                    // replaced.
-                    fileInfo_tmp1.CopyTo(sFileName1, true);
+                    // replaced. A file that cannot be copied (one from the music folder itself, a
+                    // locked one) is taken off the list again.
+                    try
+                    {
+                        fileInfo_tmp1.CopyTo(sFileName1, true);
+                    }
+                    catch (Exception ex)
+                    {
+                        listViewMusic.Items.Remove(myListViewItem1);
+                        MessageBox.Show(ex.Message, "复制音乐文件出错", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
                 }
             }
         }

@@ -136,6 +136,10 @@ namespace PlayMusicByTimer.Tests
                 app.Get<TabControl>("tabControl1").SelectedIndex = 6;
                 app.Drop("listViewMusic_DragDrop", original);
                 Assert.True(File.Exists(copy));
+                // A file from the music folder itself cannot be copied onto itself: told, not listed twice.
+                app.Drop("listViewMusic_DragDrop", copy);
+                Assert.True(app.Said("复制音乐文件出错"));
+                Assert.Single(app.Column("listViewMusic", 1));
                 app.SelectItems("listViewMusic", 0);
                 app.Click("btnDeleteMusic");
                 Assert.False(File.Exists(copy));
