@@ -428,6 +428,7 @@ namespace PlayMusicByTimer
                 }
                 catch
                 {
+                    key.Close();
                     return false;
                 }
             }
@@ -442,6 +443,7 @@ namespace PlayMusicByTimer
                 }
                 catch
                 {
+                    key.Close();
                     return false;
                 }
             }
@@ -710,12 +712,12 @@ namespace PlayMusicByTimer
         protected void RenameNewFile(string sFileName)
         {
             string sNewName = sFileName + ".new";
-            if (!File.Exists(sNewName))
+            if (!File.Exists(Application.StartupPath + "\\" + sNewName))
             {
                 return;
             }
 
-            bool bTemp = File.Exists(sFileName);
+            bool bTemp = File.Exists(Application.StartupPath + "\\" + sFileName);
 
             string sPath = Application.StartupPath;
             string sOldFileName = sPath + "\\" + sFileName;

@@ -377,6 +377,8 @@ namespace PlayMusicByTimer
                 // Only writing the command is guarded; failing to start cmd.exe throws from Start
                 // above.
                 process.StandardInput.WriteLine(sCommand);
+                // At the end of its input the shell exits.
+                process.StandardInput.Close();
             }
             catch (Exception exp)
             {

@@ -962,6 +962,7 @@ namespace PlayMusicByTimer
                 catch (System.Exception ex)
                 {
                     MessageBox.Show(ex.Message, "异常提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
                 }
                 finally
                 {
@@ -969,8 +970,7 @@ namespace PlayMusicByTimer
                 }
 
                 MessageBox.Show("修改任务成功！", "消息提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                // The button goes back to add mode after an update, including when the database
-                // step failed.
+                // The button goes back to add mode after an update; a failed one stays in edit mode.
                 this.btnAddTaskShouDong.Text = "添加任务";
                 this.btnCancelModifyShouDong.Visible = false;
             }

@@ -908,9 +908,8 @@ namespace PlayMusicByTimer
         /// <param name="e"></param>
         private void btnAddNoPlayRiQi_Click(object sender, EventArgs e)
         {
-            // The cut-off is exactly one day before now. Today's date is accepted even when the
-            // picker's time of day is earlier than the current time.
-            if ((DateTime.Compare(this.dtpNoDingShiBoFang.Value, DateTime.Now.AddDays(-1))) < 0)
+            // Only the date counts: today is accepted, whatever the picker's time of day.
+            if ((DateTime.Compare(this.dtpNoDingShiBoFang.Value.Date, DateTime.Today)) < 0)
             {
                 MessageBox.Show("该日期已经过去，请不要添加！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return;

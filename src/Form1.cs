@@ -894,14 +894,14 @@ namespace PlayMusicByTimer
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message, "异常提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
                 }
                 finally
                 {
                     myConn.Close();
                 }
 
-                // This message is reached even after a failed UPDATE, since the catch only shows
-                // the error and carries on.
+                // A failed UPDATE has returned above, in edit mode.
                 MessageBox.Show("修改任务成功！", "消息提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 
                 // Setting the button text back switches the shared handler back to add mode. The

@@ -138,6 +138,7 @@ namespace PlayMusicByTimer
 				{
 					return;
 				}
+				string oldFangAnName = tmpItem.SubItems[1].Text;
 				tmpItem.SubItems[1].Text = newFangAnName;
 				string modifyIdStr = "";
 				modifyIdStr = tmpItem.SubItems[2].Text;
@@ -167,6 +168,7 @@ namespace PlayMusicByTimer
 					catch(Exception ex)
 					{
 						MessageBox.Show("更新播放方案到数据库时出错：" + ex.Message, "异常提示",MessageBoxButtons.OK,MessageBoxIcon.Hand);	
+						tmpItem.SubItems[1].Text = oldFangAnName;
 					}
 					finally
 					{
@@ -277,6 +279,7 @@ namespace PlayMusicByTimer
 					catch(Exception ex)
 					{
 						MessageBox.Show(ex.Message, "异常提示",MessageBoxButtons.OK,MessageBoxIcon.Error);
+						return;
 					}
 					finally
 					{
