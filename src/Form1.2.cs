@@ -712,16 +712,16 @@ namespace PlayMusicByTimer
         protected void RenameNewFile(string sFileName)
         {
             string sNewName = sFileName + ".new";
-            if (!File.Exists(Application.StartupPath + "\\" + sNewName))
+            string sPath = Application.StartupPath;
+            string sOldFileName = sPath + "\\" + sFileName;
+            string sNewFileName = sPath + "\\" + sNewName;
+            if (!File.Exists(sNewFileName))
             {
                 return;
             }
 
-            bool bTemp = File.Exists(Application.StartupPath + "\\" + sFileName);
+            bool bTemp = File.Exists(sOldFileName);
 
-            string sPath = Application.StartupPath;
-            string sOldFileName = sPath + "\\" + sFileName;
-            string sNewFileName = sPath + "\\" + sNewName;
             // FileInfo.MoveTo in .NET Framework throws when the target exists and has no overwrite
             // option, hence the delete first when the old file is present.
             if (!bTemp)

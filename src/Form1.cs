@@ -621,6 +621,7 @@ namespace PlayMusicByTimer
                 cbStopPlayTime.Checked = false;
 
                 //保存最新添加的那个任务
+                string strFangAnID = string.Empty;
                 {
                     DataGridViewRow row = newRow;
                     string strConn = Application.StartupPath + "\\Tasks.mdb";
@@ -633,7 +634,6 @@ namespace PlayMusicByTimer
                     OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strConn + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
                     try
                     {
-                        string strFangAnID = string.Empty;
                         // With no plan selected, the task is filed under plan id "1".
                         if ("" == comboBoxPlayFangAn.Text)
                         {
@@ -675,8 +675,8 @@ namespace PlayMusicByTimer
                     // The grid is cleared and reloaded from the database so that the new row gets
                     // the id assigned on insert. Editing later needs the id cell filled.
                     dataGridViewTasks.Rows.Clear();
-                    // With no plan selected the task was filed under plan id "1", as above.
-                    ReadTasksFromMdb("" == comboBoxPlayFangAn.Text ? "1" : gdictFangAnNameAndID[comboBoxPlayFangAn.Text]);
+                    // The plan the task was filed under above, "1" when none was selected.
+                    ReadTasksFromMdb(strFangAnID);
                     // The grid is scrolled to the last row and that row selected only when there
                     // is more than one row.
                     if (dataGridViewTasks.Rows.Count > 1)

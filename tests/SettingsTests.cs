@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using AxWMPLib;
 using Microsoft.Win32;
@@ -284,8 +283,7 @@ namespace PlayMusicByTimer.Tests
             {
                 string c = App.Wav("c.wav", 300);
                 app.Drop("ListViewMusicFolder_DragDrop", c);
-                app.Form.GetType().GetMethod("OnFormClosing", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(app.Form, new object[] { new FormClosingEventArgs(CloseReason.WindowsShutDown, false) });
+                app.Call("OnFormClosing", new FormClosingEventArgs(CloseReason.WindowsShutDown, false));
                 Assert.Equal(a + "@@" + b + "@@" + c + "@@", app.Config("SuiJiMusic"));
             }
         }
