@@ -368,7 +368,7 @@ namespace PlayMusicByTimer
             this.gsWindowsMediaPlayerShouDong += e.newState.ToString();
 
             //默认状态和播放结束状态
-            if (1 == e.newState || 10 == e.newState)
+            if ((int)WMPLib.WMPPlayState.wmppsStopped == e.newState || (int)WMPLib.WMPPlayState.wmppsReady == e.newState)
             {
                 try
                 {
@@ -729,7 +729,7 @@ namespace PlayMusicByTimer
         {
             // These brightness levels are 10, 60, 90 and 150, all within the byte range 0–255. The
             // same number is stored as decimal text.
-            digitalClockCtrl1.SetAnChuLiangDu = (byte)10; //这影响了背景灰色形成的暗
+            digitalClockCtrl1.SetAnChuLiangDu = 10; //这影响了背景灰色形成的暗
             menuLiangDuWu.Checked = true;
             menuLiangDuQian.Checked = false;
             menuLiangDuNong.Checked = false;
@@ -744,7 +744,7 @@ namespace PlayMusicByTimer
         /// <param name="e"></param>
         private void menuLiangDuQian_Click(object sender, EventArgs e)
         {
-            digitalClockCtrl1.SetAnChuLiangDu = (byte)60; //这影响了背景灰色形成的暗
+            digitalClockCtrl1.SetAnChuLiangDu = 60; //这影响了背景灰色形成的暗
             menuLiangDuWu.Checked = false;
             menuLiangDuQian.Checked = true;
             menuLiangDuNong.Checked = false;
@@ -759,7 +759,7 @@ namespace PlayMusicByTimer
         /// <param name="e"></param>
         private void menuLiangDuNong_Click(object sender, EventArgs e)
         {
-            digitalClockCtrl1.SetAnChuLiangDu = (byte)90; //这影响了背景灰色形成的暗
+            digitalClockCtrl1.SetAnChuLiangDu = 90; //这影响了背景灰色形成的暗
             menuLiangDuWu.Checked = false;
             menuLiangDuQian.Checked = false;
             menuLiangDuNong.Checked = true;
@@ -774,7 +774,7 @@ namespace PlayMusicByTimer
         /// <param name="e"></param>
         private void menuLiangDuShen_Click(object sender, EventArgs e)
         {
-            digitalClockCtrl1.SetAnChuLiangDu = (byte)150; //这影响了背景灰色形成的暗
+            digitalClockCtrl1.SetAnChuLiangDu = 150; //这影响了背景灰色形成的暗
             menuLiangDuWu.Checked = false;
             menuLiangDuQian.Checked = false;
             menuLiangDuNong.Checked = false;
