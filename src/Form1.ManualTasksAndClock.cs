@@ -26,7 +26,7 @@ namespace PlayMusicByTimer
         private void btnUpdateMusicListShouDong_Click(object sender, EventArgs e)
         {
 
-            string sTaskName = tbTaskNameShouDong.Text.ToString().Trim();
+            string sTaskName = tbTaskNameShouDong.Text.Trim();
             if (string.IsNullOrEmpty(sTaskName))
             {
                 MessageBox.Show("请输入手动播放任务名称！", "消息提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -269,8 +269,7 @@ namespace PlayMusicByTimer
             }
 
 
-            DateTime dtStartTime = DateTime.Now;
-            string sStartTime = dtStartTime.ToString("yyyy-MM-dd HH:mm:ss");
+            string sStartTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
             string sPlayListMode = "";
             sPlayListMode = this.dataGridViewShouDong.CurrentRow.Cells["PlayListModeShouDong"].Value.ToString();
@@ -336,8 +335,7 @@ namespace PlayMusicByTimer
         private void timerShouDongTingZhi_Tick(object sender, EventArgs e)
         {
 
-            DateTime dtStartTime = DateTime.Now;
-            string sStartTime = dtStartTime.ToString("HH:mm:ss");
+            string sStartTime = DateTime.Now.ToString("HH:mm:ss");
 
             // The stop time is matched as an exact "HH:mm:ss" string. Only a tick that lands
             // inside that one second stops playback, so the timer interval must stay below a
@@ -379,8 +377,7 @@ namespace PlayMusicByTimer
 
                         this.gsWindowsMediaPlayerShouDong = string.Empty;
 
-                        DateTime dtStartTime = DateTime.Now;
-                        string sStartTime = dtStartTime.ToString("yyyy-MM-dd HH:mm:ss");
+                        string sStartTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                         this.rtbRecordShouDong.AppendText(sStartTime + "\r\n");
                         this.rtbRecordShouDong.AppendText("本次手动播放任务结束\r\n");
 
@@ -428,8 +425,6 @@ namespace PlayMusicByTimer
                 return;
             }
 
-            ListViewItem dt = new ListViewItem();
-            dt.SubItems.Clear();
             int j = 0;
             // Removal leaves gaps in the numbering, so column 0 is rewritten as 1..n.
             for (int i = 0; i < iCountI; i++)
@@ -485,10 +480,9 @@ namespace PlayMusicByTimer
                 listViewTaskMusicShouDong.BeginUpdate();
                 foreach (ListViewItem item in listViewTaskMusicShouDong.SelectedItems)
                 {
-                    ListViewItem lvitem = item;
-                    int index = item.Index;
+                        int index = item.Index;
                     listViewTaskMusicShouDong.Items.RemoveAt(index);
-                    listViewTaskMusicShouDong.Items.Insert(index - 1, lvitem);
+                    listViewTaskMusicShouDong.Items.Insert(index - 1, item);
 
                 }
                 listViewTaskMusicShouDong.EndUpdate();
@@ -503,8 +497,6 @@ namespace PlayMusicByTimer
                 return;
             }
 
-            ListViewItem dt = new ListViewItem();
-            dt.SubItems.Clear();
             int j = 0;
             // Sequence numbers are rewritten as 1..n after every move because the moved rows carry
             // their old numbers.
@@ -540,11 +532,10 @@ namespace PlayMusicByTimer
                 alSelected.Reverse();
                 foreach (ListViewItem item in alSelected)
                 {
-                    ListViewItem lvitem = item;
-                    int index = listViewTaskMusicShouDong.Items.IndexOf(item);
+                        int index = listViewTaskMusicShouDong.Items.IndexOf(item);
                     listViewTaskMusicShouDong.Items.RemoveAt(index);
                     // Each selected item is put back one place further on, past the next item.
-                    listViewTaskMusicShouDong.Items.Insert(index + 1, lvitem);
+                    listViewTaskMusicShouDong.Items.Insert(index + 1, item);
                 }
                 listViewTaskMusicShouDong.EndUpdate();
 
@@ -558,8 +549,6 @@ namespace PlayMusicByTimer
                 return;
             }
 
-            ListViewItem dt = new ListViewItem();
-            dt.SubItems.Clear();
             int j = 0;
             for (int i = 0; i < iCountJ; i++)
             {
@@ -972,8 +961,6 @@ namespace PlayMusicByTimer
 
             int iCountI = this.listViewRiQi_NoDingShiBoFang.Items.Count;
 
-            ListViewItem dt = new ListViewItem();
-            dt.SubItems.Clear();
             int j = 0;
             for (int i = 0; i < iCountI; i++)
             {

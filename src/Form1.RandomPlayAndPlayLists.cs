@@ -470,11 +470,10 @@ namespace PlayMusicByTimer
 
         private void TimerStopPlayMusic_Tick(object sender, EventArgs e)
         {
-            DateTime dt = DateTime.Now;
             // Stop times are matched as "HH:mm:ss" strings, so a match happens only if a tick
             // lands within that exact second. Ticks spaced more than a second apart can skip a
             // stop time.
-            string Time = dt.ToString("HH:mm:ss");
+            string Time = DateTime.Now.ToString("HH:mm:ss");
             int nCount = gListStopTimes.Count;
             for (int i = 0; i < nCount; i++)
             {
@@ -790,8 +789,6 @@ namespace PlayMusicByTimer
                 }
             }
             this.listBoxPlayListName.Items.Add(newName);
-            // nCount2 is not read after this line.
-            int nCount2 = this.listBoxPlayListName.Items.Count;
             MessageBox.Show("添加名称成功，请继续编辑该播放列表的音乐文件，然后点击【保存】！", "信息提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
@@ -908,9 +905,6 @@ namespace PlayMusicByTimer
             {
                 return;
             }
-            ListViewItem item1 = new ListViewItem();
-            //先清空，避免重复添加        
-            item1.SubItems.Clear();
             int temp = 0;
             // Renumbering keeps column 0 contiguous after deletion, the same as in the random
             // list.
@@ -1056,10 +1050,9 @@ namespace PlayMusicByTimer
                     this.listViewPlayListMusic.BeginUpdate();   //停止呈现
                     foreach (ListViewItem temp in this.listViewPlayListMusic.SelectedItems)
                     {
-                        ListViewItem keep = temp;
-                        int iInsert = temp.Index; ;
+                        int iInsert = temp.Index;
                         this.listViewPlayListMusic.Items.RemoveAt(iInsert);
-                        this.listViewPlayListMusic.Items.Insert(iInsert - 1, keep);
+                        this.listViewPlayListMusic.Items.Insert(iInsert - 1, temp);
                     }
 
                     this.listViewPlayListMusic.EndUpdate();   //重新呈现
@@ -1085,10 +1078,9 @@ namespace PlayMusicByTimer
                     alSelected.Reverse();
                     foreach (ListViewItem temp in alSelected)
                     {
-                        ListViewItem keep = temp;
                         int iInsert = this.listViewPlayListMusic.Items.IndexOf(temp);
                         this.listViewPlayListMusic.Items.RemoveAt(iInsert);
-                        this.listViewPlayListMusic.Items.Insert(iInsert + 1, keep);
+                        this.listViewPlayListMusic.Items.Insert(iInsert + 1, temp);
                     }
 
                     this.listViewPlayListMusic.EndUpdate();   //重新呈现

@@ -29,9 +29,6 @@ namespace PlayMusicByTimer
             // With no rows left, there is nothing to renumber.
             if (filesCount == 0) return;
 
-            ListViewItem listViewItem1 = new ListViewItem();
-            listViewItem1.SubItems.Clear();
-            i = 0;
             for (int j = 0; j < filesCount; j++)
             {
                 // Sequence numbers are rewritten from 1 after a removal, so the numbering has no
@@ -318,8 +315,7 @@ namespace PlayMusicByTimer
                 this.axWindowsMediaPlayerChongFu.settings.balance = 1;
             }
 
-            DateTime n = DateTime.Now;
-            string sNow = n.ToString("yyyy-MM-dd HH:mm:ss");
+            string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             // Each repeat play is logged with its time.
             this.rtbRecordRepeat.AppendText(sNow + " " + "播放音乐" + "\r\n");
 
@@ -391,10 +387,6 @@ namespace PlayMusicByTimer
             {
                 this.axWindowsMediaPlayerShouDong.settings.balance = 1;
             }
-
-            DateTime n = DateTime.Now;
-            string sNow = n.ToString("yyyy-MM-dd HH:mm:ss");
-
 
             try
             {
@@ -708,7 +700,7 @@ namespace PlayMusicByTimer
         {
             if ("添加任务" == this.btnAddTaskShouDong.Text)
             {
-                string sTaskName = this.tbTaskNameShouDong.Text.ToString().Trim();
+                string sTaskName = this.tbTaskNameShouDong.Text.Trim();
                 if (string.IsNullOrEmpty(sTaskName))
                 {
                     MessageBox.Show("请输入任务名称！", "消息提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -854,7 +846,7 @@ namespace PlayMusicByTimer
                     return;
                 }
 
-                string sTaskName = this.tbTaskNameShouDong.Text.ToString().Trim();
+                string sTaskName = this.tbTaskNameShouDong.Text.Trim();
                 if (string.IsNullOrEmpty(sTaskName))
                 {
                     MessageBox.Show("请输入手动播放任务名称！", "消息提示", MessageBoxButtons.OK, MessageBoxIcon.Information);

@@ -302,13 +302,12 @@ namespace PlayMusicByTimer
 
                     listViewMusic.Items.Add(myListViewItem1);       // 将该项添加到列表框中
 
-                    FileInfo fileInfo_tmp1 = new FileInfo(sFileNameFullTemp);
                     // With overwrite set, a same-named file already in the music folder is
                     // replaced. A file that cannot be copied (one from the music folder itself, a
                     // locked one) is taken off the list again.
                     try
                     {
-                        fileInfo_tmp1.CopyTo(sFileName1, true);
+                        new FileInfo(sFileNameFullTemp).CopyTo(sFileName1, true);
                     }
                     catch (Exception ex)
                     {
@@ -380,22 +379,11 @@ namespace PlayMusicByTimer
         #region //设置自动运行
         private void checkBoxAutoRun_CheckedChanged(object sender, EventArgs e)
         {
-            bool bIsStarted = true;
-
-            if (checkBoxAutoRun.Checked)
-            {
-                bIsStarted = true;
-            }
-            else
-            {
-                bIsStarted = false;
-            }
-
             try
             {
                 // Any failure is swallowed, including no right to write under HKEY_LOCAL_MACHINE.
                 // The checkbox can then show a state the registry does not hold.
-                runWhenStart(bIsStarted, Application.ProductName, Application.ExecutablePath);
+                runWhenStart(checkBoxAutoRun.Checked, Application.ProductName, Application.ExecutablePath);
             }
             catch
             {
@@ -409,10 +397,9 @@ namespace PlayMusicByTimer
         /// <returns>true: 操作成功; false: 操作失败</returns>
         public static bool runWhenStart(bool started, string exeName, string path)
         {
-            RegistryKey loca = Registry.LocalMachine;
             // The Run key under HKEY_LOCAL_MACHINE applies to every user. The value name is the
             // product name and the data is the exe path.
-            RegistryKey key = loca.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             if (key == null)
             {
                 // 创建子项
@@ -720,16 +707,11 @@ namespace PlayMusicByTimer
                 return;
             }
 
-            bool bTemp = File.Exists(sOldFileName);
-
             // FileInfo.MoveTo in .NET Framework throws when the target exists and has no overwrite
             // option, hence the delete first when the old file is present.
-            if (!bTemp)
+            if (!File.Exists(sOldFileName))
             {
-                FileInfo fileInfo_tmp;
-
-                fileInfo_tmp = new FileInfo(sNewFileName);
-                fileInfo_tmp.MoveTo(sOldFileName);
+                new FileInfo(sNewFileName).MoveTo(sOldFileName);
             }
             else
             {
@@ -737,9 +719,7 @@ namespace PlayMusicByTimer
                 File.Delete(sOldFileName);
 
                 // 再移动升级文件
-                FileInfo fileInfo_tmp;
-                fileInfo_tmp = new FileInfo(sNewFileName);
-                fileInfo_tmp.MoveTo(sOldFileName);
+                new FileInfo(sNewFileName).MoveTo(sOldFileName);
             }
         }
         // **********************
@@ -759,13 +739,10 @@ namespace PlayMusicByTimer
             int iCount = listViewTaskMusic.Items.Count;   // 取得列表框现在的项的数量
             if (iCount == 0) { return; }
 
-            ListViewItem myListViewItem1 = new ListViewItem();   // 列表框的项
-            myListViewItem1.SubItems.Clear(); // 清空
-
             int iNumber = 0;
             for (int i = 0; i < iCount; i++)
             {
-                myListViewItem1 = listViewTaskMusic.Items[i];
+                ListViewItem myListViewItem1 = listViewTaskMusic.Items[i];
                 iNumber = i + 1;
                 // Removals leave gaps, so numbers are rewritten as 1 to n.
                 myListViewItem1.SubItems[0].Text = iNumber.ToString();
@@ -798,11 +775,10 @@ namespace PlayMusicByTimer
                 listViewTaskMusic.BeginUpdate();    // 启动上下移动
                 foreach (ListViewItem item in listViewTaskMusic.SelectedItems)
                 {
-                    ListViewItem tmp = item;
                     int index = item.Index;
 
                     listViewTaskMusic.Items.RemoveAt(index);
-                    listViewTaskMusic.Items.Insert(index - 1, tmp);
+                    listViewTaskMusic.Items.Insert(index - 1, item);
                 }
                 listViewTaskMusic.EndUpdate();      // 结束上下移动
             }
@@ -812,13 +788,10 @@ namespace PlayMusicByTimer
             int iCount = listViewTaskMusic.Items.Count;   // 取得列表框现在的项的数量
             if (iCount == 0) { listViewTaskMusic.EndUpdate(); return; }
 
-            ListViewItem myListViewItem1 = new ListViewItem();   // 列表框的项
-            myListViewItem1.SubItems.Clear(); // 清空
-
             int iNumber = 0;
             for (int i = 0; i < iCount; i++)
             {
-                myListViewItem1 = listViewTaskMusic.Items[i];
+                ListViewItem myListViewItem1 = listViewTaskMusic.Items[i];
                 iNumber = i + 1;
                 myListViewItem1.SubItems[0].Text = iNumber.ToString();
             }
@@ -838,13 +811,12 @@ namespace PlayMusicByTimer
                 alSelected.Reverse();
                 foreach (ListViewItem item in alSelected)
                 {
-                    ListViewItem tmp = item;
                     int index = listViewTaskMusic.Items.IndexOf(item);
 
                     listViewTaskMusic.Items.RemoveAt(index);
                     // For one selected item at index i, RemoveAt and then Insert at i + 1 moves it
                     // down one place. The condition keeps i + 1 within the shortened list.
-                    listViewTaskMusic.Items.Insert(index + 1, tmp);
+                    listViewTaskMusic.Items.Insert(index + 1, item);
                 }
                 listViewTaskMusic.EndUpdate();      // 结束上下移动
             }
@@ -853,13 +825,10 @@ namespace PlayMusicByTimer
             int iCount = listViewTaskMusic.Items.Count;   // 取得列表框现在的项的数量
             if (iCount == 0) { listViewTaskMusic.EndUpdate(); return; }
 
-            ListViewItem myListViewItem1 = new ListViewItem();   // 列表框的项
-            myListViewItem1.SubItems.Clear(); // 清空
-
             int iNumber = 0;
             for (int i = 0; i < iCount; i++)
             {
-                myListViewItem1 = listViewTaskMusic.Items[i];
+                ListViewItem myListViewItem1 = listViewTaskMusic.Items[i];
                 iNumber = i + 1;
                 myListViewItem1.SubItems[0].Text = iNumber.ToString();
             }
@@ -1075,7 +1044,7 @@ namespace PlayMusicByTimer
         private void btnUpdateMusicList_Click(object sender, EventArgs e)
         {
             // 取得定时播放任务表的名字
-            string sTaskName = tbTaskName.Text.ToString();
+            string sTaskName = tbTaskName.Text;
             if (sTaskName == "")
             {
                 MessageBox.Show("请在播放任务表中选择需要修改播放音乐列表的任务名字", "消息提示",

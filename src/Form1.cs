@@ -454,7 +454,7 @@ namespace PlayMusicByTimer
                     return;
                 }
 
-                string strTaskName = tbTaskName.Text.ToString().Trim();
+                string strTaskName = tbTaskName.Text.Trim();
                 if ("" == strTaskName)
                 {
                     MessageBox.Show("请输入任务名称！", "消息提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -714,7 +714,7 @@ namespace PlayMusicByTimer
                     return;
                 }
 
-                string strTaskName = tbTaskName.Text.ToString().Trim();
+                string strTaskName = tbTaskName.Text.Trim();
                 if ("" == strTaskName)
                 {
                     MessageBox.Show("请输入任务名称！", "消息提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -1112,8 +1112,7 @@ namespace PlayMusicByTimer
             // The volume is stored as text and parsed back here. A non-numeric cell throws.
             int iTaskYinLiang = Convert.ToInt32(dataGridViewTasks.CurrentRow.Cells["YinLiang"].Value.ToString());
 
-            DateTime currentTime = DateTime.Now;
-            string strLogTime = currentTime.ToString("yyyy-MM-dd HH:mm:ss");
+            string strLogTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
             string strPlayListMode = "";
             strPlayListMode = dataGridViewTasks.CurrentRow.Cells["PlayListMode"].Value.ToString();
