@@ -46,10 +46,10 @@ namespace PlayMusicByTimer
             }
 
             //取出音乐列表
-            int iCountI = listViewTaskMusicShouDong.Items.Count;
+            int iCount = listViewTaskMusicShouDong.Items.Count;
             // An empty music list is rejected, so this handler never stores an empty string for a
             // task.
-            if (0 == iCountI)
+            if (0 == iCount)
             {
                 MessageBox.Show("请选择音乐文件，或者将音乐文件直接拖入右边的音乐列表框！", "消息提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 btnMusicPathShouDong.Focus();
@@ -57,7 +57,7 @@ namespace PlayMusicByTimer
             }
 
             string sMusicString = string.Empty;//音乐文件列表字符串
-            for (int i = 0; i < iCountI; i++)
+            for (int i = 0; i < iCount; i++)
             {
                 // Column 2 holds the full path, and column 1 only the file name. Each path is
                 // followed by "@@", so two files give "a.mp3@@b.mp3@@".
@@ -81,8 +81,8 @@ namespace PlayMusicByTimer
         {
             this.glistTaskNamesShouDong.Clear();
 
-            int iRowCountI = this.dataGridViewShouDong.RowCount;
-            if (0 == iRowCountI)
+            int iRowCount = this.dataGridViewShouDong.RowCount;
+            if (0 == iRowCount)
             {
                 return;
             }
@@ -176,45 +176,45 @@ namespace PlayMusicByTimer
                         if (!string.IsNullOrEmpty(s.Trim()))
                         {
 
-                            ListViewItem dt = new ListViewItem();
-                            dt.SubItems.Clear();
+                            ListViewItem item = new ListViewItem();
+                            item.SubItems.Clear();
 
-                            int iCountI = 0;
-                            iCountI = this.listViewTaskMusicShouDong.Items.Count;
-                            iCountI++;
+                            int iCount = 0;
+                            iCount = this.listViewTaskMusicShouDong.Items.Count;
+                            iCount++;
                             // Numbering is the current count plus one, giving 1..n in list order.
-                            dt.SubItems[0].Text = iCountI.ToString();
+                            item.SubItems[0].Text = iCount.ToString();
 
                             // Column 1 is the display name and column 2 the full path, which is
                             // the one saved and played.
-                            dt.SubItems.Add(System.IO.Path.GetFileName(s));//音乐名称
-                            dt.SubItems.Add(s);
+                            item.SubItems.Add(System.IO.Path.GetFileName(s));//音乐名称
+                            item.SubItems.Add(s);
 
                             //添加到ListView中
-                            this.listViewTaskMusicShouDong.Items.Add(dt);
+                            this.listViewTaskMusicShouDong.Items.Add(item);
 
                         }
                     }
                 }
             }
 
-            // The variable is reused for the play-mode text. Only these four exact strings select
-            // a radio button; anything else leaves the previous selection.
-            sMusicString = this.dataGridViewShouDong.CurrentRow.Cells["PlayListModeShouDong"].Value.ToString();
+            // Only these four exact strings select a radio button; anything else leaves the
+            // previous selection.
+            string sPlayListMode = this.dataGridViewShouDong.CurrentRow.Cells["PlayListModeShouDong"].Value.ToString();
 
-            if ("顺序一次" == sMusicString)
+            if ("顺序一次" == sPlayListMode)
             {
                 this.rbPlayListShunXuYiCiShouDong.Checked = true;
             }
-            else if ("随机一次" == sMusicString)
+            else if ("随机一次" == sPlayListMode)
             {
                 this.rbPlayListSuiJiYiCiShouDong.Checked = true;
             }
-            else if ("顺序循环" == sMusicString)
+            else if ("顺序循环" == sPlayListMode)
             {
                 this.rbPlayListShunXuXunHuanShouDong.Checked = true;
             }
-            else if ("随机循环" == sMusicString)
+            else if ("随机循环" == sPlayListMode)
             {
                 this.rbPlayListSuiJiXunHuanShouDong.Checked = true;
             }
@@ -335,17 +335,17 @@ namespace PlayMusicByTimer
         private void timerShouDongTingZhi_Tick(object sender, EventArgs e)
         {
 
-            string sStartTime = DateTime.Now.ToString("HH:mm:ss");
+            string sNow = DateTime.Now.ToString("HH:mm:ss");
 
             // The stop time is matched as an exact "HH:mm:ss" string. Only a tick that lands
             // inside that one second stops playback, so the timer interval must stay below a
             // second. The date is not compared, so the stop happens the first time that clock
             // second comes round.
-            if (this.sStopPlayTimeShouDong == sStartTime)
+            if (this.sStopPlayTimeShouDong == sNow)
             {
                 this.StopAllMediaPlayers();
                 this.timerShouDongTingZhi.Stop();
-                this.rtbRecordShouDong.AppendText(sStartTime + " 停止播放音乐 " + "\r\n");
+                this.rtbRecordShouDong.AppendText(sNow + " 停止播放音乐 " + "\r\n");
 
                 this.btnStartShouDong.Enabled = true;
             }
@@ -377,8 +377,8 @@ namespace PlayMusicByTimer
 
                         this.gsWindowsMediaPlayerShouDong = string.Empty;
 
-                        string sStartTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                        this.rtbRecordShouDong.AppendText(sStartTime + "\r\n");
+                        string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                        this.rtbRecordShouDong.AppendText(sNow + "\r\n");
                         this.rtbRecordShouDong.AppendText("本次手动播放任务结束\r\n");
 
                         // This is one of three places that re-enable the start button and stop the
@@ -409,25 +409,25 @@ namespace PlayMusicByTimer
                 return;
             }
 
-            string sTaskName = "";
+            string sFileName = "";
 
             foreach (ListViewItem lvi in this.listViewTaskMusicShouDong.SelectedItems)//SelectedItems是一组选中的项目，可以遍历
             {
-                sTaskName = lvi.SubItems[1].Text;
-                cf[sTaskName] = "";
+                sFileName = lvi.SubItems[1].Text;
+                cf[sFileName] = "";
                 this.listViewTaskMusicShouDong.Items.Remove(lvi);//items是项目集合
             }
 
 
-            int iCountI = this.listViewTaskMusicShouDong.Items.Count;
-            if (0 == iCountI)
+            int iCount = this.listViewTaskMusicShouDong.Items.Count;
+            if (0 == iCount)
             {
                 return;
             }
 
             int j = 0;
             // Removal leaves gaps in the numbering, so column 0 is rewritten as 1..n.
-            for (int i = 0; i < iCountI; i++)
+            for (int i = 0; i < iCount; i++)
             {
                 ListViewItem lv = this.listViewTaskMusicShouDong.Items[i];
 
@@ -445,8 +445,8 @@ namespace PlayMusicByTimer
         private void 清空CToolStripMenuItem6_Click(object sender, EventArgs e)
         {
 
-            int iCountI = this.listViewTaskMusicShouDong.Items.Count;
-            if (0 == iCountI)
+            int iCount = this.listViewTaskMusicShouDong.Items.Count;
+            if (0 == iCount)
             {
                 return;
             }
@@ -455,7 +455,7 @@ namespace PlayMusicByTimer
             {
                 // Index 0 is removed on each pass because the list shrinks by one every time. The
                 // loop runs exactly the original count.
-                for (int i = 0; i < iCountI; i++)
+                for (int i = 0; i < iCount; i++)
                 {
                     this.listViewTaskMusicShouDong.Items.Remove(this.listViewTaskMusicShouDong.Items[0]);
                 }
@@ -490,8 +490,8 @@ namespace PlayMusicByTimer
             }
 
             listViewTaskMusicShouDong.BeginUpdate();
-            int iCountI = this.listViewTaskMusicShouDong.Items.Count;
-            if (0 == iCountI)
+            int iCount = this.listViewTaskMusicShouDong.Items.Count;
+            if (0 == iCount)
             {
                 listViewTaskMusicShouDong.EndUpdate();
                 return;
@@ -500,7 +500,7 @@ namespace PlayMusicByTimer
             int j = 0;
             // Sequence numbers are rewritten as 1..n after every move because the moved rows carry
             // their old numbers.
-            for (int i = 0; i < iCountI; i++)
+            for (int i = 0; i < iCount; i++)
             {
                 ListViewItem lv = this.listViewTaskMusicShouDong.Items[i];
 
@@ -542,15 +542,15 @@ namespace PlayMusicByTimer
             }
 
             listViewTaskMusicShouDong.BeginUpdate();
-            int iCountJ = this.listViewTaskMusicShouDong.Items.Count;
-            if (0 == iCountJ)
+            int iCount = this.listViewTaskMusicShouDong.Items.Count;
+            if (0 == iCount)
             {
                 listViewTaskMusicShouDong.EndUpdate();
                 return;
             }
 
             int j = 0;
-            for (int i = 0; i < iCountJ; i++)
+            for (int i = 0; i < iCount; i++)
             {
                 ListViewItem lv = this.listViewTaskMusicShouDong.Items[i];
 
@@ -922,17 +922,17 @@ namespace PlayMusicByTimer
             // The list view is rebuilt from the sorted list, so its numbers follow date order.
             foreach (string sRiQi in this.glistsNoDingShiBoFangRiQi)
             {
-                ListViewItem dt = new ListViewItem();
-                dt.SubItems.Clear();
+                ListViewItem item = new ListViewItem();
+                item.SubItems.Clear();
 
-                int iCountI = 0;
-                iCountI = listViewRiQi_NoDingShiBoFang.Items.Count;
-                iCountI++;
-                dt.SubItems[0].Text = iCountI.ToString();
+                int iCount = 0;
+                iCount = listViewRiQi_NoDingShiBoFang.Items.Count;
+                iCount++;
+                item.SubItems[0].Text = iCount.ToString();
 
-                dt.SubItems.Add(sRiQi);//日期时间
+                item.SubItems.Add(sRiQi);//日期时间
 
-                this.listViewRiQi_NoDingShiBoFang.Items.Add(dt);
+                this.listViewRiQi_NoDingShiBoFang.Items.Add(item);
             }
 
 
@@ -959,10 +959,10 @@ namespace PlayMusicByTimer
             }
 
 
-            int iCountI = this.listViewRiQi_NoDingShiBoFang.Items.Count;
+            int iCount = this.listViewRiQi_NoDingShiBoFang.Items.Count;
 
             int j = 0;
-            for (int i = 0; i < iCountI; i++)
+            for (int i = 0; i < iCount; i++)
             {
                 ListViewItem lv = this.listViewRiQi_NoDingShiBoFang.Items[i];
 
@@ -972,10 +972,10 @@ namespace PlayMusicByTimer
 
             //移除删除之后的不定时播放日期，保存
             this.glistsNoDingShiBoFangRiQi.Clear();
-            iCountI = this.listViewRiQi_NoDingShiBoFang.Items.Count;
-            if (iCountI >= 0)
+            iCount = this.listViewRiQi_NoDingShiBoFang.Items.Count;
+            if (iCount >= 0)
             {
-                for (int i = 0; i < iCountI; i++)
+                for (int i = 0; i < iCount; i++)
                 {
                     glistsNoDingShiBoFangRiQi.Add(this.listViewRiQi_NoDingShiBoFang.Items[i].SubItems[1].Text);
                 }
@@ -991,8 +991,8 @@ namespace PlayMusicByTimer
         private void 清空CToolStripMenuItem7_Click(object sender, EventArgs e)
         {
 
-            int iCountI = this.listViewRiQi_NoDingShiBoFang.Items.Count;
-            if (0 == iCountI)
+            int iCount = this.listViewRiQi_NoDingShiBoFang.Items.Count;
+            if (0 == iCount)
             {
                 return;
             }
@@ -1001,7 +1001,7 @@ namespace PlayMusicByTimer
             // original number of times.
             this.glistsNoDingShiBoFangRiQi.Clear();//清除保存的不定时播放日期
 
-            for (int i = 0; i < iCountI; i++)
+            for (int i = 0; i < iCount; i++)
             {
                 this.listViewRiQi_NoDingShiBoFang.Items.Remove(this.listViewRiQi_NoDingShiBoFang.Items[0]);
             }

@@ -43,12 +43,12 @@ namespace PlayMusicByTimer
                 // Column 0 holds a 1-based sequence number. The double-click handler turns it back
                 // into a list index, so after any removal the numbers must be rewritten to stay
                 // contiguous, e.g. 1,2,3 with 2 deleted becomes 1,2.
-                int temp = 0;
+                int nNumber = 0;
                 for (int i = 0; i < nCount; i++)
                 {
                     ListViewItem item = listViewSuiJiMusicList.Items[i];
-                    temp = i + 1;
-                    item.SubItems[0].Text = temp.ToString();
+                    nNumber = i + 1;
+                    item.SubItems[0].Text = nNumber.ToString();
                 }
                 // Keeps the cached count in step with the list, because the random picker uses it
                 // as the upper bound.
@@ -473,17 +473,17 @@ namespace PlayMusicByTimer
             // Stop times are matched as "HH:mm:ss" strings, so a match happens only if a tick
             // lands within that exact second. Ticks spaced more than a second apart can skip a
             // stop time.
-            string Time = DateTime.Now.ToString("HH:mm:ss");
+            string sTime = DateTime.Now.ToString("HH:mm:ss");
             int nCount = gListStopTimes.Count;
             for (int i = 0; i < nCount; i++)
             {
                 // Repeated ticks within the same second just stop the players again, which has no
                 // further effect.
-                if (Time == gListStopTimes[i])
+                if (sTime == gListStopTimes[i])
                 {
                     //停止播放
                     StopAllMediaPlayers();
-                    rtbTasksRecord.AppendText(Time + " 停止播放音乐 \r\n");
+                    rtbTasksRecord.AppendText(sTime + " 停止播放音乐 \r\n");
                 }
             }
         }
@@ -495,12 +495,12 @@ namespace PlayMusicByTimer
                 // The picker is locked while checked, so the stored string still matches its value
                 // when it is unchecked and removed.
                 dtp.Enabled = false;
-                string sTemp = dtp.Value.ToString("HH:mm:ss");
+                string sStopTime = dtp.Value.ToString("HH:mm:ss");
                 // Times are kept unique. If two pickers hold the same time they share one entry,
                 // and unchecking either one removes it for both.
-                if (!gListStopTimes.Contains(sTemp))
+                if (!gListStopTimes.Contains(sStopTime))
                 {
-                    gListStopTimes.Add(sTemp);
+                    gListStopTimes.Add(sStopTime);
                 }
                 // One timer serves all eight checkboxes. It runs while at least one stop time
                 // exists and stops when the list becomes empty.
@@ -512,8 +512,8 @@ namespace PlayMusicByTimer
             else
             {
                 dtp.Enabled = true;
-                string sTemp = dtp.Value.ToString("HH:mm:ss");
-                gListStopTimes.Remove(sTemp);
+                string sStopTime = dtp.Value.ToString("HH:mm:ss");
+                gListStopTimes.Remove(sStopTime);
                 if (gListStopTimes.Count == 0)
                 {
                     timerStopPlayMusic.Stop();
@@ -819,8 +819,8 @@ namespace PlayMusicByTimer
             if (string.IsNullOrEmpty(sPlayList)) return;
 
             // RemoveEmptyEntries drops the empty piece left by the trailing "@@".
-            string[] MusicFiles = sPlayList.Trim().Split(new string[] { "@@" }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (string sMusic in MusicFiles)
+            string[] sMusicFiles = sPlayList.Trim().Split(new string[] { "@@" }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (string sMusic in sMusicFiles)
             {
                 if (string.IsNullOrEmpty(sMusic.Trim())) continue;
 
@@ -905,14 +905,14 @@ namespace PlayMusicByTimer
             {
                 return;
             }
-            int temp = 0;
+            int nNumber = 0;
             // Renumbering keeps column 0 contiguous after deletion, the same as in the random
             // list.
             for (int i = 0; i < nCount; i++)
             {
                 ListViewItem item = this.listViewPlayListMusic.Items[i];
-                temp = i + 1;
-                item.SubItems[0].Text = temp.ToString();
+                nNumber = i + 1;
+                item.SubItems[0].Text = nNumber.ToString();
             }
         }
 
@@ -1048,11 +1048,11 @@ namespace PlayMusicByTimer
                     // BeginUpdate and EndUpdate suppress redrawing while rows are removed and
                     // reinserted.
                     this.listViewPlayListMusic.BeginUpdate();   //停止呈现
-                    foreach (ListViewItem temp in this.listViewPlayListMusic.SelectedItems)
+                    foreach (ListViewItem item in this.listViewPlayListMusic.SelectedItems)
                     {
-                        int iInsert = temp.Index;
+                        int iInsert = item.Index;
                         this.listViewPlayListMusic.Items.RemoveAt(iInsert);
-                        this.listViewPlayListMusic.Items.Insert(iInsert - 1, temp);
+                        this.listViewPlayListMusic.Items.Insert(iInsert - 1, item);
                     }
 
                     this.listViewPlayListMusic.EndUpdate();   //重新呈现
@@ -1076,11 +1076,11 @@ namespace PlayMusicByTimer
                     // index looked up anew: the items move while the loop runs.
                     System.Collections.ArrayList alSelected = new System.Collections.ArrayList(this.listViewPlayListMusic.SelectedItems);
                     alSelected.Reverse();
-                    foreach (ListViewItem temp in alSelected)
+                    foreach (ListViewItem item in alSelected)
                     {
-                        int iInsert = this.listViewPlayListMusic.Items.IndexOf(temp);
+                        int iInsert = this.listViewPlayListMusic.Items.IndexOf(item);
                         this.listViewPlayListMusic.Items.RemoveAt(iInsert);
-                        this.listViewPlayListMusic.Items.Insert(iInsert + 1, temp);
+                        this.listViewPlayListMusic.Items.Insert(iInsert + 1, item);
                     }
 
                     this.listViewPlayListMusic.EndUpdate();   //重新呈现
@@ -1107,10 +1107,10 @@ namespace PlayMusicByTimer
             }
 
             //***************************
-            string[] MusicFiles = cf[this.comboBoxPlayList.Text].Trim().Split(new string[] { "@@" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] sMusicFiles = cf[this.comboBoxPlayList.Text].Trim().Split(new string[] { "@@" }, StringSplitOptions.RemoveEmptyEntries);
             string sExtentsion = string.Empty;
             int nCount = 0;
-            foreach (string sMusic in MusicFiles)
+            foreach (string sMusic in sMusicFiles)
             {
                 sExtentsion = System.IO.Path.GetExtension(sMusic);
 

@@ -195,10 +195,10 @@ namespace PlayMusicByTimer
             if (this.cbRepeatMusicStop.Checked == true)
             {
                 //停止时间不能小于播放开始时间1分钟
-                double iSeconds = (this.dtpRepeatMusicStop.Value - this.dtpRepeatMusic.Value).TotalSeconds;
+                double dSeconds = (this.dtpRepeatMusicStop.Value - this.dtpRepeatMusic.Value).TotalSeconds;
                 // The stop time must be more than 60 seconds after the start time. Otherwise the
                 // stop timer is never started.
-                if (iSeconds <= 60)
+                if (dSeconds <= 60)
                 {
                     MessageBox.Show("停止时间距离播放时间太短！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return;
@@ -273,10 +273,10 @@ namespace PlayMusicByTimer
         /// </summary>
         private void timerRepeatMusicStop_Tick(object sender, EventArgs e)
         {
-            double iSeconds = (this.dtpRepeatMusicStop.Value - DateTime.Now).TotalSeconds;
+            double dSeconds = (this.dtpRepeatMusicStop.Value - DateTime.Now).TotalSeconds;
             // Playback stops once the stop time is 3 seconds away or less, or already past.
             // Without the margin, a tick could step over the exact moment.
-            if (iSeconds <= 3)
+            if (dSeconds <= 3)
             {
                 StopAllMediaPlayers();
                 this.timerRepeatMusic.Stop();
@@ -327,9 +327,9 @@ namespace PlayMusicByTimer
                 {
                     // RemoveEmptyEntries drops the empty piece after the trailing "@@" and any
                     // doubled separators.
-                    string[] gsTeamArray = sMusic.Trim().Split(new string[] { "@@" }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] sMusicFiles = sMusic.Trim().Split(new string[] { "@@" }, StringSplitOptions.RemoveEmptyEntries);
                     this.axWindowsMediaPlayerChongFu.currentPlaylist = this.axWindowsMediaPlayerChongFu.newPlaylist("playlistCF", "");
-                    foreach (string sMusicFile in gsTeamArray)
+                    foreach (string sMusicFile in sMusicFiles)
                     {
                         this.axWindowsMediaPlayerChongFu.currentPlaylist.appendItem(this.axWindowsMediaPlayerChongFu.newMedia(sMusicFile));
                     }
@@ -392,9 +392,9 @@ namespace PlayMusicByTimer
             {
                 if (sMusic.Contains("@@"))
                 {
-                    string[] gsTeamArray = sMusic.Trim().Split(new string[] { "@@" }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] sMusicFiles = sMusic.Trim().Split(new string[] { "@@" }, StringSplitOptions.RemoveEmptyEntries);
                     this.axWindowsMediaPlayerShouDong.currentPlaylist = this.axWindowsMediaPlayerShouDong.newPlaylist("playlistSD", "");
-                    foreach (string sMusicFile in gsTeamArray)
+                    foreach (string sMusicFile in sMusicFiles)
                     {
                         this.axWindowsMediaPlayerShouDong.currentPlaylist.appendItem(this.axWindowsMediaPlayerShouDong.newMedia(sMusicFile));
                     }
@@ -632,8 +632,8 @@ namespace PlayMusicByTimer
                 return;
             }
 
-            int chosenRowsCount = this.dataGridViewShouDong.RowCount;
-            if (chosenRowsCount == 0)
+            int rowsCount = this.dataGridViewShouDong.RowCount;
+            if (rowsCount == 0)
             {
                 return;
             }
@@ -654,7 +654,7 @@ namespace PlayMusicByTimer
                 try
                 {
                     oleDbConnection1.Open();
-                    for (int i = 0; i < chosenRowsCount; i++)
+                    for (int i = 0; i < rowsCount; i++)
                     {
                         // Row 0 is read and removed on each pass. The count was taken before the
                         // loop, so it covers every row.
@@ -770,23 +770,23 @@ namespace PlayMusicByTimer
 
                 //往数据库中添加任务
 
-                int i2 = dataGridViewShouDong.Rows.Add();
-                DataGridViewRow eachRow = dataGridViewShouDong.Rows[i2];//刚增加的
-                eachRow.Cells["TaskNameShouDong"].Value = sTaskName;
+                int n = dataGridViewShouDong.Rows.Add();
+                DataGridViewRow newRow = dataGridViewShouDong.Rows[n];//刚增加的
+                newRow.Cells["TaskNameShouDong"].Value = sTaskName;
                 if (this.cbStopPlayTimeShouDong.Checked == true)
                 {
-                    eachRow.Cells["StopTimeShouDong"].Value = sStopPlayTime;
+                    newRow.Cells["StopTimeShouDong"].Value = sStopPlayTime;
                 }
                 else
                 {
-                    eachRow.Cells["StopTimeShouDong"].Value = "";
+                    newRow.Cells["StopTimeShouDong"].Value = "";
                 }
                 // The Music column holds only "name.lst". The actual path list is kept in cf under
                 // the task name.
-                eachRow.Cells["MusicShouDong"].Value = sTaskName + ".lst";//除去时间点
+                newRow.Cells["MusicShouDong"].Value = sTaskName + ".lst";//除去时间点
                 // The list is saved under the new name before the database insert runs.
                 cf[sTaskName] = sListMusic;
-                eachRow.Cells["PlayListModeShouDong"].Value = sPlayListMode;
+                newRow.Cells["PlayListModeShouDong"].Value = sPlayListMode;
                 this.cbStopPlayTimeShouDong.Checked = false;//复位
 
                 //保存到数据库中
@@ -802,10 +802,10 @@ namespace PlayMusicByTimer
                     oleDbConnection1.Open();
                     // The parameters are added in the same order as the columns in the statement.
                     OleDbCommand oleDbCommand1 = new OleDbCommand("INSERT INTO ShouDongTasks (Name,Music,StopTime,PlayListMode) values (?,?,?,?)", oleDbConnection1);
-                    oleDbCommand1.Parameters.AddWithValue("@Name", eachRow.Cells["TaskNameShouDong"].Value.ToString());
-                    oleDbCommand1.Parameters.AddWithValue("@Music", eachRow.Cells["MusicShouDong"].Value.ToString());
-                    oleDbCommand1.Parameters.AddWithValue("@StopTime", eachRow.Cells["StopTimeShouDong"].Value.ToString());
-                    oleDbCommand1.Parameters.AddWithValue("@PlayListMode", eachRow.Cells["PlayListModeShouDong"].Value.ToString());
+                    oleDbCommand1.Parameters.AddWithValue("@Name", newRow.Cells["TaskNameShouDong"].Value.ToString());
+                    oleDbCommand1.Parameters.AddWithValue("@Music", newRow.Cells["MusicShouDong"].Value.ToString());
+                    oleDbCommand1.Parameters.AddWithValue("@StopTime", newRow.Cells["StopTimeShouDong"].Value.ToString());
+                    oleDbCommand1.Parameters.AddWithValue("@PlayListMode", newRow.Cells["PlayListModeShouDong"].Value.ToString());
                     oleDbCommand1.ExecuteNonQuery();
                     oleDbConnection1.Close();
                 }
@@ -911,24 +911,24 @@ namespace PlayMusicByTimer
 
                 //往数据库中添加任务
 
-                DataGridViewRow eachRow = dataGridViewShouDong.CurrentRow;//当前所选择的
-                eachRow.Cells["TaskNameShouDong"].Value = sTaskName;
+                DataGridViewRow row = dataGridViewShouDong.CurrentRow;//当前所选择的
+                row.Cells["TaskNameShouDong"].Value = sTaskName;
                 if (this.cbStopPlayTimeShouDong.Checked == true)
                 {
-                    eachRow.Cells["StopTimeShouDong"].Value = sStopPlayTime;
+                    row.Cells["StopTimeShouDong"].Value = sStopPlayTime;
                 }
                 else
                 {
-                    eachRow.Cells["StopTimeShouDong"].Value = "";
+                    row.Cells["StopTimeShouDong"].Value = "";
                     // The UPDATE below takes sStopPlayTime, so an unticked box must save no time.
                     sStopPlayTime = "";
                 }
-                eachRow.Cells["MusicShouDong"].Value = sTaskName + ".lst";//除去时间点
+                row.Cells["MusicShouDong"].Value = sTaskName + ".lst";//除去时间点
                 // The old entry is cleared before the new one is written. If the name did not
                 // change, the second assignment restores the list.
                 cf[sTaskNameBak] = "";
                 cf[sTaskName] = sListMusic;
-                eachRow.Cells["PlayListModeShouDong"].Value = sPlayListMode;
+                row.Cells["PlayListModeShouDong"].Value = sPlayListMode;
                 this.cbStopPlayTimeShouDong.Checked = false;//复位
 
                 //保存到数据库中

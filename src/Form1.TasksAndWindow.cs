@@ -602,16 +602,16 @@ namespace PlayMusicByTimer
             int iCount1 = listViewSuiJiMusicList.Items.Count;
             if (iCount1 > 0)
             {
-                string sTemp1 = string.Empty;
+                string sSuiJiMusic = string.Empty;
                 for (int i1 = 0; i1 < iCount1; i1++)
                 {
                     // The random list keeps the path in column 1; the repeat list below keeps it
                     // in column 2. Every entry ends with "@@", and readers split on "@@" with
                     // RemoveEmptyEntries.
-                    sTemp1 += listViewSuiJiMusicList.Items[i1].SubItems[1].Text;
-                    sTemp1 += "@@";
+                    sSuiJiMusic += listViewSuiJiMusicList.Items[i1].SubItems[1].Text;
+                    sSuiJiMusic += "@@";
                 }
-                cf["SuiJiMusic"] = sTemp1;
+                cf["SuiJiMusic"] = sSuiJiMusic;
             }
             else
             {
@@ -622,13 +622,13 @@ namespace PlayMusicByTimer
             int iCount2 = listViewRepeatMusic.Items.Count;
             if (iCount2 > 0)
             {
-                string sTemp2 = string.Empty;
+                string sRepeatMusic = string.Empty;
                 for (int i2 = 0; i2 < iCount2; i2++)
                 {
-                    sTemp2 += listViewRepeatMusic.Items[i2].SubItems[2].Text;
-                    sTemp2 += "@@";
+                    sRepeatMusic += listViewRepeatMusic.Items[i2].SubItems[2].Text;
+                    sRepeatMusic += "@@";
                 }
-                cf["RepeatMusic"] = sTemp2;
+                cf["RepeatMusic"] = sRepeatMusic;
             }
             else
             {
@@ -645,13 +645,13 @@ namespace PlayMusicByTimer
             // string.
             if (iCount3 >= 0)
             {
-                string sTemp3 = string.Empty;
+                string sRiQi = string.Empty;
                 for (int i3 = 0; i3 < iCount3; i3++)
                 {
-                    sTemp3 += listViewRiQi_NoDingShiBoFang.Items[i3].SubItems[1].Text;
-                    sTemp3 += "@@";
+                    sRiQi += listViewRiQi_NoDingShiBoFang.Items[i3].SubItems[1].Text;
+                    sRiQi += "@@";
                 }
-                cf["RiQi_NoDingShiBoFang"] = sTemp3;
+                cf["RiQi_NoDingShiBoFang"] = sRiQi;
             }
 
             ZuZhiPCXiuMian(false);
@@ -664,20 +664,20 @@ namespace PlayMusicByTimer
         protected void StartUpdate()
         {
             string sPath = Application.StartupPath;
-            string sTemp = sPath + "\\\\update.exe";
+            string sUpdateFile = sPath + "\\\\update.exe";
 
             // 先检测升级文件，并进行替换
             RenameNewFile("update.exe");
 
             // RenameNewFile runs before this check, so a pending "update.exe.new" is moved into
             // place and then launched.
-            if (!File.Exists(sTemp))
+            if (!File.Exists(sUpdateFile))
             {
                 return;
             }
 
             ProcessStartInfo startInfo = new ProcessStartInfo();
-            startInfo.FileName = sTemp;
+            startInfo.FileName = sUpdateFile;
             startInfo.Arguments = "电脑自动关机软件:AutoShutdown";
             startInfo.WindowStyle = ProcessWindowStyle.Minimized;
             startInfo.WorkingDirectory = sPath;

@@ -134,9 +134,9 @@ namespace PlayMusicByTimer
             foreach (string sRiQi in cf["RiQi_NoDingShiBoFang"].Trim().Split(new string[] { "@@" }, StringSplitOptions.RemoveEmptyEntries))
             {
                 glistsNoDingShiBoFangRiQi.Add(sRiQi);
-                ListViewItem dt = new ListViewItem((listViewRiQi_NoDingShiBoFang.Items.Count + 1).ToString());
-                dt.SubItems.Add(sRiQi);
-                listViewRiQi_NoDingShiBoFang.Items.Add(dt);
+                ListViewItem item = new ListViewItem((listViewRiQi_NoDingShiBoFang.Items.Count + 1).ToString());
+                item.SubItems.Add(sRiQi);
+                listViewRiQi_NoDingShiBoFang.Items.Add(item);
             }
 
             // 每日自动关机

@@ -202,9 +202,9 @@ namespace PlayMusicByTimer
 			{
 				return;
 			}
-			string tmpStr = tmpItem.SubItems[1].Text;
+			string fangAnName = tmpItem.SubItems[1].Text;
 			// The default scheme is recognised by its exact name only.
-			if("默认播放方案" == tmpStr)
+			if("默认播放方案" == fangAnName)
 			{
 				MessageBox.Show("【默认播放方案】不可以修改！", "消息提示",MessageBoxButtons.OK,MessageBoxIcon.Information);	
 				return;
@@ -224,8 +224,8 @@ namespace PlayMusicByTimer
 			{
 				return;
 			}
-			string tmpStr = tmpItem.SubItems[1].Text;
-			if("默认播放方案" == tmpStr)
+			string fangAnName = tmpItem.SubItems[1].Text;
+			if("默认播放方案" == fangAnName)
 			{
 				MessageBox.Show("【默认播放方案】不可以删除！", "消息提示",MessageBoxButtons.OK,MessageBoxIcon.Information);	
 				return;
@@ -260,13 +260,13 @@ namespace PlayMusicByTimer
 						myCommand.CommandText = "select * from tasks where FangAnID = " + deleteIdStr + " order by id asc";
 						OleDbDataReader records = myCommand.ExecuteReader();
 					
-						string tmpStr1 = "";
+						string taskName = "";
 						// Config keys come from field 2 of each task. They must be read before the
 						// tasks are deleted.
 						while(records.Read())
 						{
-							tmpStr1 = records[2].ToString();
-							cf[tmpStr1] = "";
+							taskName = records[2].ToString();
+							cf[taskName] = "";
 						}
 						// Tasks are removed before their scheme row.
 						myCommand = new OleDbCommand(string.Format("Delete * from tasks where FangAnID = {0}",deleteIdStr), myConnection);
@@ -291,28 +291,28 @@ namespace PlayMusicByTimer
 			}
 
 			// Renumbering keeps column 0 contiguous. Deleting row 2 of 4 leaves 1, 2, 3.
-			int items = this.listViewFangAn.Items.Count;
-			if(items==0)
+			int count = this.listViewFangAn.Items.Count;
+			if(count==0)
 			{
 				return;
 			}
-			int newID=0;
-			for(int i=0; i<items; i++)
+			int number=0;
+			for(int i=0; i<count; i++)
 			{
 				tmpItem = this.listViewFangAn.Items[i];
-				newID=i+1;
-				tmpItem.SubItems[0].Text = newID.ToString();
+				number=i+1;
+				tmpItem.SubItems[0].Text = number.ToString();
 			}
 		}
 
 		private void toolStripMenuItem清空方案_Click(object sender, EventArgs e)
 		{
-			int items = this.listViewFangAn.Items.Count;
-			if(items == 0)
+			int count = this.listViewFangAn.Items.Count;
+			if(count == 0)
 			{
 				return;
 			}
-			for(int i=0; i<items; i++)
+			for(int i=0; i<count; i++)
 			{
 			}
 		}
@@ -342,8 +342,8 @@ namespace PlayMusicByTimer
 				for(int i=0; i<count; i++)
 				{
 					ListViewItem tmpItem = this.listViewFangAn.Items[i];
-					string atttributeStr = tmpItem.SubItems[2].Text;
-					if(string.IsNullOrEmpty(atttributeStr))
+					string idStr = tmpItem.SubItems[2].Text;
+					if(string.IsNullOrEmpty(idStr))
 					{//增加播放方案
 						// Only MingCheng is supplied. The row keeps an empty id in the list
 						// because the dialog is closing.
