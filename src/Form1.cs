@@ -220,13 +220,13 @@ namespace PlayMusicByTimer
             gdictFangAnNameAndID.Clear();
             comboBoxPlayFangAn.Items.Clear();
             comboBoxPlayFangAn.SelectedIndexChanged += comboBoxPlayFangAn_SelectedIndexChanged;
-            string strConn = Application.StartupPath + "\\Tasks.mdb";
-            if (false == File.Exists(strConn))
+            string strMdbPath = Application.StartupPath + "\\Tasks.mdb";
+            if (false == File.Exists(strMdbPath))
             {
-                MessageBox.Show("找不到数据库：" + strConn, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("找不到数据库：" + strMdbPath, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strConn + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
+            OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strMdbPath + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
             try
             {
                 myConn.Open();
@@ -255,13 +255,13 @@ namespace PlayMusicByTimer
         /// </summary>
         private void ReadTasksFromMdb(string sFangAnID)
         {
-            string strConn = Application.StartupPath + "\\Tasks.mdb";
-            if (false == File.Exists(strConn))
+            string strMdbPath = Application.StartupPath + "\\Tasks.mdb";
+            if (false == File.Exists(strMdbPath))
             {
-                MessageBox.Show("找不到数据库：" + strConn, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("找不到数据库：" + strMdbPath, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strConn + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
+            OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strMdbPath + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
             try
             {
                 myConn.Open();
@@ -291,13 +291,13 @@ namespace PlayMusicByTimer
         /// </summary>
         private void ReadShouDongTasksFromMdb()
         {
-            string strConn = Application.StartupPath + "\\Tasks.mdb";
-            if (false == File.Exists(strConn))
+            string strMdbPath = Application.StartupPath + "\\Tasks.mdb";
+            if (false == File.Exists(strMdbPath))
             {
-                MessageBox.Show("找不到数据库：" + strConn, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("找不到数据库：" + strMdbPath, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strConn + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
+            OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strMdbPath + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
             try
             {
                 myConn.Open();
@@ -624,14 +624,14 @@ namespace PlayMusicByTimer
                 string strFangAnID = string.Empty;
                 {
                     DataGridViewRow row = newRow;
-                    string strConn = Application.StartupPath + "\\Tasks.mdb";
-                    if (false == File.Exists(strConn))
+                    string strMdbPath = Application.StartupPath + "\\Tasks.mdb";
+                    if (false == File.Exists(strMdbPath))
                     {
                         // If the database file is missing, the new row stays only in the grid. It
                         // is neither saved nor reloaded, so it disappears on the next reload.
                         return;
                     }
-                    OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strConn + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
+                    OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strMdbPath + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
                     try
                     {
                         // With no plan selected, the task is filed under plan id "1".
@@ -865,12 +865,12 @@ namespace PlayMusicByTimer
 
                 cbStopPlayTime.Checked = false;
 
-                string strConn = Application.StartupPath + "\\Tasks.mdb";
-                if (false == File.Exists(strConn))
+                string strMdbPath = Application.StartupPath + "\\Tasks.mdb";
+                if (false == File.Exists(strMdbPath))
                 {
                     return;
                 }
-                OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strConn + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
+                OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strMdbPath + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
                 try
                 {
                     myConn.Open();
@@ -951,13 +951,13 @@ namespace PlayMusicByTimer
 
             if (DialogResult.Yes == MessageBox.Show("是否要删除选中行的任务？", "删除确认", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1))
             {
-                string zPath = Application.StartupPath + "\\Tasks.mdb";
-                if (false == File.Exists(zPath))
+                string strMdbPath = Application.StartupPath + "\\Tasks.mdb";
+                if (false == File.Exists(strMdbPath))
                 {
-                    MessageBox.Show("删除任务时出错：找不到数据库" + zPath, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("删除任务时出错：找不到数据库" + strMdbPath, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
-                OleDbConnection conn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + zPath + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
+                OleDbConnection conn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strMdbPath + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
                 string strTaskName = "";
                 try
                 {
@@ -1007,13 +1007,13 @@ namespace PlayMusicByTimer
 
             if (DialogResult.Yes == MessageBox.Show("是否要清空所有任务？", "删除确认", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1))
             {
-                string zPath = Application.StartupPath + "\\Tasks.mdb";
-                if (false == File.Exists(zPath))
+                string strMdbPath = Application.StartupPath + "\\Tasks.mdb";
+                if (false == File.Exists(strMdbPath))
                 {
-                    MessageBox.Show("清空数据库时出错：找不到数据库" + zPath, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("清空数据库时出错：找不到数据库" + strMdbPath, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
-                OleDbConnection conn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + zPath + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
+                OleDbConnection conn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strMdbPath + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
                 string strTaskName = "";
                 try
                 {
@@ -1151,13 +1151,13 @@ namespace PlayMusicByTimer
             // The list is cleared first, so a missing database leaves it empty and every name
             // passes the check.
             glistTaskNames.Clear();
-            string strConn = Application.StartupPath + "\\Tasks.mdb";
-            if (false == File.Exists(strConn))
+            string strMdbPath = Application.StartupPath + "\\Tasks.mdb";
+            if (false == File.Exists(strMdbPath))
             {
-                MessageBox.Show("找不到数据库：" + strConn, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("找不到数据库：" + strMdbPath, "出错提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strConn + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
+            OleDbConnection myConn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + strMdbPath + ";Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD");
             try
             {
                 myConn.Open();
